@@ -1,0 +1,143 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+
+namespace Privifen.Library.Tools.Update
+{
+	/// <summary>
+	/// Stops all running processes that were started from a given executable.
+	/// </summary>
+	public class ProcessStopper
+	{
+		[DllImport("kernel32.dll", EntryPoint = "GetLongPathName", CharSet = CharSet.Auto, SetLastError = true)]
+		private static extern uint GetLongPathName(string lpszShortPath, [Out] StringBuilder lpszLongPath, uint cchBuffer);
+
+		private ProcessStopper() {}
+
+		/// <summary>
+		/// Stops every process whose executable is the given file.
+		/// </summary>
+		/// <param name="filePath">Full path to the executable.</param>
+		/// <returns>The number of processes that could not be stopped.</returns>
+		public static int Stop(string filePath)
+		{
+			// Zero is also returned when the process list cannot be read.
+			int failedCount = 0;
+			Process[] processes = GetSystemProcesses();
+			if(processes == null)
+				return failedCount;
+
+			foreach(Process process in processes)
+			{
+				string processFilePath = GetProcessFilePath(process);
+				// Processes whose main module cannot be read give a null path and are never
+				// matched.
+				if(PathsEqual(processFilePath, filePath) && !StopProcess(process))
+					failedCount++;
+			}
+
+			return failedCount;
+		}
+
+		private static Process[] GetSystemProcesses()
+		{
+			try{
+				return Process.GetProcesses();
+			}
+			catch{
+				return null;
+			}
+		}
+
+		private static string GetProcessFilePath(Process process)
+		{
+			try{
+				return process.MainModule.FileName;
+			}
+			catch{
+				return null;
+			}
+		}
+
+		private static bool StopProcess(Process process)
+		{
+			if(StopNicely(process))
+				return true;
+			return StopViolently(process);
+		}
+
+		/// <summary>
+		/// Asks the main window to close before falling back to Kill.
+		/// </summary>
+		private static bool StopNicely(Process process)
+		{
+			try{
+				if(process.HasExited)
+					return true;
+				process.CloseMainWindow();
+				return WaitForExit(process);
+			}
+			catch{
+				return false;
+			}
+		}
+
+		private static bool StopViolently(Process process)
+		{
+			try{
+				process.Kill();
+				return WaitForExit(process);
+			}
+			catch{
+				return false;
+			}
+		}
+
+		/// <summary>
+		/// Waits up to 30 seconds, pausing 5 seconds more after an exit within that time. A process
+		/// still running counts as not stopped.
+		/// </summary>
+		private static bool WaitForExit(Process process)
+		{
+			if(!process.HasExited)
+				if(process.WaitForExit(30000))
+					Thread.Sleep(5000);
+			return process.HasExited;
+		}
+
+		/// <summary>
+		/// Both files must exist. Full long forms are compared without case, so relative paths, 8.3
+		/// short names and different casing of the same file match.
+		/// </summary>
+		private static bool PathsEqual(string filePath1, string filePath2)
+		{
+			if(filePath1 == null || filePath2 == null)
+				return false;
+			if(!File.Exists(filePath1) || !File.Exists(filePath2))
+				return false;
+
+			string fullPath1 = Path.GetFullPath(filePath1);
+			string fullPath2 = Path.GetFullPath(filePath2);
+			string longPath1 = GetLongPathName(fullPath1);
+			string longPath2 = GetLongPathName(fullPath2);
+			return String.Compare(longPath1, longPath2, true) == 0;
+		}
+
+		/// <summary>
+		/// Converts a path to its long form.
+		/// </summary>
+		/// <param name="shortName">The path to convert.</param>
+		/// <returns>The long form of the path.</returns>
+		public static string GetLongPathName(string shortName)
+		{
+			// Fixed 256-character buffer; the API's return value is not checked.
+			StringBuilder longNameBuffer = new StringBuilder(256);
+			uint bufferSize = (uint)longNameBuffer.Capacity;
+			GetLongPathName(shortName, longNameBuffer, bufferSize);
+			return longNameBuffer.ToString();
+		}
+	}
+}
