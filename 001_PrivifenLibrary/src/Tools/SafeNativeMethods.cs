@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Runtime.InteropServices;
 using System.Security;
 
@@ -14,11 +15,28 @@ namespace Privifen.Library.Tools
 		private SafeNativeMethods(){}
 
 		#region Performance Counter Methods
-		[DllImport(KERNEL32)]
-		internal static extern bool QueryPerformanceCounter(out Int64 value);
+		// Where kernel32 is not there (Mono on other systems), Stopwatch reads the same counter.
+		internal static bool QueryPerformanceCounter(out Int64 value)
+		{
+			if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+				return KernelQueryPerformanceCounter(out value);
+			value = Stopwatch.GetTimestamp();
+			return true;
+		}
 
-		[DllImport(KERNEL32)]
-		internal static extern bool QueryPerformanceFrequency(out Int64 value);
+		internal static bool QueryPerformanceFrequency(out Int64 value)
+		{
+			if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+				return KernelQueryPerformanceFrequency(out value);
+			value = Stopwatch.Frequency;
+			return true;
+		}
+
+		[DllImport(KERNEL32, EntryPoint = "QueryPerformanceCounter")]
+		private static extern bool KernelQueryPerformanceCounter(out Int64 value);
+
+		[DllImport(KERNEL32, EntryPoint = "QueryPerformanceFrequency")]
+		private static extern bool KernelQueryPerformanceFrequency(out Int64 value);
 		#endregion // Performance Counter Methods
 
 		private const string KERNEL32 = "kernel32.dll";
