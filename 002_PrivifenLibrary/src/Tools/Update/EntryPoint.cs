@@ -12,6 +12,9 @@ namespace Privifen.Library.Tools.Update
 		[STAThread]
 		public static void Main(string[] args)
 		{
+			// Kept here as well, since a failure before UpdateProcessor.Create has no processor to
+			// hold it.
+			UpdateError updateError = UpdateError.InternalFailure;
 			try{
 				// A second updater exits with ConcurrencyError before arguments are parsed or the
 				// client is stopped.
@@ -31,6 +34,7 @@ namespace Privifen.Library.Tools.Update
 				progressForm.ShowDialog();
 			}
 			catch(UpdateException e) {
+				updateError = e.UpdateError;
 				if(UpdateProcessor.Instance != null)
 					UpdateProcessor.Instance.UpdateError = e.UpdateError;
 			}
@@ -45,16 +49,18 @@ namespace Privifen.Library.Tools.Update
 				}
 
 				try{
+					if(UpdateProcessor.Instance != null)
+						updateError = UpdateProcessor.Instance.UpdateError;
 					// Success is logged with event id 1 and failure with id 0. Logging errors are
-					// swallowed, including when no processor was created.
-					if(UpdateProcessor.Instance.UpdateError == UpdateError.Success){
+					// swallowed.
+					if(updateError == UpdateError.Success){
 						String logMessage = "Automatic software update successful.";
 						System.Diagnostics.EventLog.WriteEntry("Privifen.VNet.Player",
 							logMessage,System.Diagnostics.EventLogEntryType.Information,1);
 					}
 					else{
 						String logMessage = "Automatic software update failed.\n" +
-							UpdateProcessor.Instance.UpdateError.ToString();
+							updateError.ToString();
 						System.Diagnostics.EventLog.WriteEntry("Privifen.VNet.Player",
 							logMessage,System.Diagnostics.EventLogEntryType.Warning,0);
 					}

@@ -133,6 +133,9 @@ namespace Privifen.Library.Tools.Update
 		/// <returns>The long form of the path.</returns>
 		public static string GetLongPathName(string shortName)
 		{
+			// Where kernel32 is not there, there are no short names and the path stays as it is.
+			if(Environment.OSVersion.Platform != PlatformID.Win32NT)
+				return shortName;
 			// Fixed 256-character buffer; the API's return value is not checked.
 			StringBuilder longNameBuffer = new StringBuilder(256);
 			uint bufferSize = (uint)longNameBuffer.Capacity;
