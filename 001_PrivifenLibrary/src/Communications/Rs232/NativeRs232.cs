@@ -180,6 +180,24 @@ namespace Privifen.Library.Communications.Rs232
 
 		public static readonly IntPtr InvalidHandleValue = new IntPtr(-1);
 
+		[Flags()]
+		public enum EFileAccess: int
+		{
+			GenericRead			=	GENERIC_READ,
+			GenericWrite		=	GENERIC_WRITE
+		}
+
+		public enum ECreationDisposition: int
+		{
+			OpenExisting		=	OPEN_EXISTING
+		}
+
+		[Flags()]
+		public enum EFileAttributes: int
+		{
+			Overlapped			=	FILE_FLAG_OVERLAPPED
+		}
+
 		[DllImport("kernel32.dll")]
 		public static extern int BuildCommDCB(string lpDef,ref DCB lpDCB);
 
@@ -194,6 +212,9 @@ namespace Privifen.Library.Communications.Rs232
 
 		[DllImport("kernel32.dll")]
 		public static extern IntPtr CreateFile([MarshalAs(UnmanagedType.LPStr)] string lpFileName,int dwDesiredAccess,int dwShareMode,int lpSecurityAttributes,int dwCreationDisposition,int dwFlagsAndAttributes,int hTemplateFile);
+
+		[DllImport("kernel32.dll", SetLastError=true)]
+		public static extern IntPtr CreateFile([MarshalAs(UnmanagedType.LPStr)] string lpFileName,EFileAccess dwDesiredAccess,int dwShareMode,int lpSecurityAttributes,ECreationDisposition dwCreationDisposition,EFileAttributes dwFlagsAndAttributes,int hTemplateFile);
 
 		//Function that controls movement to Stop transmit flag.  This is probably 
 		//not used for any real reason..because there is a better function: PurgeComm.

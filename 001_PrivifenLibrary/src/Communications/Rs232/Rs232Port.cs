@@ -58,7 +58,7 @@ namespace Privifen.Library.Communications.Rs232
         private int baudRate = 9600;
         private int dataBits = 8;
         private DataParity parity = DataParity.None;
-        private DataStopBit stopBits = DataStopBit.OneStopBit;
+        private DataStopBit stopBits = DataStopBit.One;
         #endregion // Private Variables
         #region Constructors 
         public Rs232Port()

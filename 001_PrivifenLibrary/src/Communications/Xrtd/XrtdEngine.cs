@@ -134,10 +134,8 @@ namespace Privifen.Library.Communications.Xrtd
 				{
 					response = new XrtdResponse();
 					response.StatusCode = XrtdStatus.CodeBadRequest;
-					return response;
 				}
-
-				response = agent.DoRequest(request);
+				else response = agent.DoRequest(request);
 				if(response != null)
 				{
 					response.Scheme = request.Scheme;

@@ -30,7 +30,11 @@ namespace Privifen.Library.Communications.Xrtd
 
 		public void SaveAs(string filename, bool includeHeaders)
 		{
-
+			using(FileStream file = File.Create(filename))
+			{
+				if(includeHeaders) WriteTo(file);
+				else if(Body != null) StreamTools.CopyStream(Body, file);
+			}
 		}
 
 		public virtual void CopyTo(XrtdMessage message)

@@ -53,6 +53,18 @@ namespace Privifen.Library.Communications.Xrtd
 				request.Method	= method;
 				request.Url		= url;
 			}
+			XrtdResponse response = message as XrtdResponse;
+			if(response != null && parts.Length > 1)
+			{
+				// The status line: "RESPONSE 200 OK" or "HTTP/1.1 200 OK".
+				if(method.StartsWith("HTTP"))
+				{
+					message.Scheme	= XrtdScheme.Http;
+					message.Version = method;
+				}
+				response.StatusCode = Convert.ToInt32(parts[1]);
+				if(parts.Length > 2) response.StatusDescription = String.Join(" ", parts, 2, parts.Length - 2);
+			}
 			if(parts.Length > 2)
 			{
 				string scheme = parts[2].ToUpper();
@@ -90,8 +102,9 @@ namespace Privifen.Library.Communications.Xrtd
 					if (encoding is UnicodeEncoding)
 						size = 2;
 
-					// Get the charPos field by reflection so we can reset it.
-					FieldInfo f = sr.GetType().GetField("charPos", BindingFlags.Instance | BindingFlags.NonPublic);
+					// Get the charPos field by reflection so we can reset it (Mono names it _charPos).
+					FieldInfo f = sr.GetType().GetField("charPos", BindingFlags.Instance | BindingFlags.NonPublic)
+						?? sr.GetType().GetField("_charPos", BindingFlags.Instance | BindingFlags.NonPublic);
 					int charPos = (int)f.GetValue(sr);
 					sr.BaseStream.Position = charPos * size;
 

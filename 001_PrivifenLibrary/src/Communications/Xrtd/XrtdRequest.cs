@@ -122,7 +122,7 @@ namespace Privifen.Library.Communications.Xrtd
 			MemoryStream ms = new MemoryStream();
 			StreamWriter writer = new StreamWriter(ms, System.Text.Encoding.Unicode);
 			writer.Write(sb.ToString().ToLower());
-			writer.Close();
+			writer.Flush();
 			if(hashBody && Body != null) StreamTools.CopyStream(Body, ms);
 			byte[] data = ms.ToArray();
 			ms.Close();

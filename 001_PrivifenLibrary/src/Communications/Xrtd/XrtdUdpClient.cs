@@ -22,8 +22,8 @@ namespace Privifen.Library.Communications.Xrtd
 			Client.Close();
 			Client = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
 			Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, 1);
-			// Native code 
-			Client.IOControl(unchecked((int) 2550136844), BitConverter.GetBytes(0), null);
+			// Native code (SIO_UDP_CONNRESET), Windows only
+			if (Environment.OSVersion.Platform == PlatformID.Win32NT) Client.IOControl(unchecked((int) 2550136844), BitConverter.GetBytes(0), null);
 			// Port 0 lets the system pick a free local port, so each instance gets its own
 			// ephemeral port.
 			Client.Bind(new IPEndPoint(IPAddress.Any, 0));
@@ -33,8 +33,8 @@ namespace Privifen.Library.Communications.Xrtd
 			Client.Close();
 			Client = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
 			Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, 1);
-			// Native code 
-			Client.IOControl(unchecked((int) 2550136844), BitConverter.GetBytes(0), null);
+			// Native code (SIO_UDP_CONNRESET), Windows only
+			if (Environment.OSVersion.Platform == PlatformID.Win32NT) Client.IOControl(unchecked((int) 2550136844), BitConverter.GetBytes(0), null);
 			Client.Bind(new IPEndPoint(localAddress, 0));
 		}
 		public XrtdUdpClient(int port)
@@ -43,7 +43,7 @@ namespace Privifen.Library.Communications.Xrtd
 			Client = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
 			// Unlike the other overloads, ReuseAddress is not set here, so binding succeeds only
 			// if no other socket holds the port.
-			Client.IOControl(unchecked((int) 2550136844), BitConverter.GetBytes(0), null);
+			if (Environment.OSVersion.Platform == PlatformID.Win32NT) Client.IOControl(unchecked((int) 2550136844), BitConverter.GetBytes(0), null);
 			Client.Bind(new IPEndPoint(IPAddress.Any, port));
 		}
 		public XrtdUdpClient(int port, int rxBuffer, int txBuffer)
@@ -54,8 +54,8 @@ namespace Privifen.Library.Communications.Xrtd
 			Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, 1);
 			Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveBuffer, rxBuffer);
 			Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.SendBuffer, txBuffer);
-			// Native code 
-			Client.IOControl(unchecked((int) 2550136844), BitConverter.GetBytes(0), null);
+			// Native code (SIO_UDP_CONNRESET), Windows only
+			if (Environment.OSVersion.Platform == PlatformID.Win32NT) Client.IOControl(unchecked((int) 2550136844), BitConverter.GetBytes(0), null);
 			Client.Bind(new IPEndPoint(IPAddress.Any, port));
 		}
 		public XrtdUdpClient(IPAddress localAddress, int port, int rxBuffer, int txBuffer)
@@ -65,8 +65,8 @@ namespace Privifen.Library.Communications.Xrtd
 			Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, 1);
 			Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveBuffer, rxBuffer);
 			Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.SendBuffer, txBuffer);
-			// Native code 
-			Client.IOControl(unchecked((int) 2550136844), BitConverter.GetBytes(0), null);
+			// Native code (SIO_UDP_CONNRESET), Windows only
+			if (Environment.OSVersion.Platform == PlatformID.Win32NT) Client.IOControl(unchecked((int) 2550136844), BitConverter.GetBytes(0), null);
 			Client.Bind(new IPEndPoint(localAddress, port));
 		}
 		#endregion

@@ -162,6 +162,11 @@ namespace Privifen.Library.Communications.Xrtd
 
 		public void Dispose()
 		{
+			if (client != null)
+			{
+				client.Dispose();
+				client = null;
+			}
 		}
 
 		public static IntPtr SendCopyDataMessage(IntPtr hWnd, IntPtr wParam, COPYDATASTRUCT lParam)

@@ -54,6 +54,17 @@ namespace Privifen.Library.Communications.Xrtd
 		
 		public void WriteResponse(XrtdResponse response)
 		{
+			textWriter.Write(response.ToString()); // Write headers
+			if (response.Body != null)
+			{
+				int length = (int)response.Body.Length;
+				if (length > 0) // Write body
+				{
+					byte[] buffer = new byte[length];
+					response.Body.Read(buffer, 0, length);
+					textWriter.Write(encoding.GetChars(buffer, 0, length));
+				}
+			}
 		}
 	}
 }

@@ -1,7 +1,5 @@
 using System.IO;
 
-using Privifen.Library.Communications.Encoders;
-
 namespace Privifen.Library.Communications.Xrtd.Adapters
 {
 	#region Semantic Definitions of the Protocol Adapters

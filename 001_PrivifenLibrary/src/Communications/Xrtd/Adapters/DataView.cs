@@ -69,9 +69,9 @@ namespace Privifen.Library.Communications.Xrtd.Adapters
 		public override XrtdMessageCollection ProcessData(byte[] data, int bytes)
 		{
 			requests.Clear();		// Make sure our requests collection is empty
-			foreach (byte b in data)
+			for (int i = 0; i < bytes; i++)
 			{
-				ProcessByte(b);
+				ProcessByte(data[i]);
 			}
 		
 			bool returnValue = FinishProcessing();
@@ -230,7 +230,7 @@ namespace Privifen.Library.Communications.Xrtd.Adapters
 					break;
 				default:
 					// This is not for us... we don't handle this command. Eat it and move on.
-					break;
+					return;
 			}
 
 			requests.Add(request);
