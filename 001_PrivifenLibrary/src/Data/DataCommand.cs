@@ -6,7 +6,6 @@ using System.Data.SqlClient;
 using System.Xml;
 using System.Xml.Serialization;
 using System.Collections.Specialized;
-using Privifen.Library.Tools.Trace;
 using Privifen.Library.Data.Clients;
 using Privifen.Library.Tools;
 

@@ -1,4 +1,3 @@
-using Privifen.Library.Communications.Message;
 using System;
 using System.Data;
 using System.Data.Odbc;

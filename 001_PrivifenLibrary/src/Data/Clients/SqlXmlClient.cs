@@ -41,9 +41,29 @@ namespace Privifen.Library.Data.Clients
 			this.disposed = true;
 		}
 
+		/// <summary>
+		/// Runs the command text on SQL Server and reads the XML that the server answers.
+		/// </summary>
 		public override DataSet ExecuteQuery()
 		{
-			return null;
+			using (SqlConnection connection = new SqlConnection(command.Source.ConnectionString))
+			using (SqlCommand sqlCommand = new SqlCommand(command.CommandText, connection))
+			{
+				sqlCommand.CommandType = (CommandType)command.CommandType;
+				sqlCommand.CommandTimeout = command.CommandTimeout;
+				foreach (Parameter parameter in command.Parameters)
+				{
+					sqlCommand.Parameters.AddWithValue(parameter.ParameterName, parameter.ToQueryValue());
+				}
+
+				connection.Open();
+				DataSet dataSet = new DataSet();
+				using (System.Xml.XmlReader reader = sqlCommand.ExecuteXmlReader())
+				{
+					dataSet.ReadXml(reader);
+				}
+				return dataSet;
+			}
 		}
 	}
 }

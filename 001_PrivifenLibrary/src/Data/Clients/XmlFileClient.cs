@@ -120,7 +120,7 @@ namespace Privifen.Library.Data.Clients
         results = new XmlDocument();
         // A new root with the source root's name and namespace holds the matched nodes as
         // children, so ReadXml reads them as rows.
-        results.AppendChild(results.CreateElement(data.DocumentElement.Prefix, data.DocumentElement.Name, data.DocumentElement.NamespaceURI));
+        results.AppendChild(results.CreateElement(data.DocumentElement.Prefix, data.DocumentElement.LocalName, data.DocumentElement.NamespaceURI));
         foreach (XmlNode node in nodes)
         {
           XmlNode current = results.ImportNode(node, true);

@@ -10,6 +10,7 @@ namespace Privifen.Library.Data.Did
     using System.ComponentModel.Design;
     using System.CodeDom.Compiler;
     using System.Diagnostics;
+    using Privifen.V7000.ITF;
     /// <summary>
     ///Represents a strongly typed in-memory cache of data.
     ///</summary>
@@ -540,7 +541,7 @@ namespace Privifen.Library.Data.Did
         public static DataInterfaceDefinition CreateFromItf( string fileName )
         {
             // create an ITF object
-            InputTemplateFile inFile = new InputTemplateFile( fileName );
+            V7K_ITF_READER inFile = new V7K_ITF_READER( fileName );
 
             // categorys and descriptions
             const string PROVIDER = "Privifen.Rtd";
@@ -568,13 +569,13 @@ namespace Privifen.Library.Data.Did
             DataInterfaceDefinition.ResultsRow resultsRow = retVal.Results.AddResultsRow( queryRow );
 
             string newColumnName = string.Empty;
-            foreach( InputTemplateItem item in inFile )
+            foreach( V7K_ITF_Item item in inFile.ItfItems )
             {
                 newColumnName = retVal.CorrectQueryResultsName( QUERY, item.Name );
 
                 retVal.Result.AddResultRow(newColumnName, item.Name, 
-                    "string", item.SampleData, (uint)item.Offset, (uint)item.Length, true, 
-                    string.Empty, string.Empty, string.Empty, item.Justification, resultsRow );
+                    "string", item.SampleText, (uint)item.Offset, (uint)item.Length, true, 
+                    string.Empty, string.Empty, string.Empty, item.Justify, resultsRow );
             }
             
             // find any field with "ZZCOLOR" or "RTD_ATTRIBUTES" in it and turn that into effect, font and color columns
@@ -823,7 +824,7 @@ namespace Privifen.Library.Data.Did
             writer.WriteString( columnName );
             writer.WriteEndElement();
 
-            writer.WriteStartElement( DataInterfaceDefinition.DescriptionSection );
+            writer.WriteStartElement( DataInterfaceDefinition.FriendlyNameSection );
             writer.WriteString( row.description );
             writer.WriteEndElement();
 
