@@ -31,6 +31,18 @@ namespace Privifen.Tests.Update
 
 	public static class ClientExe
 	{
+		private static System.Windows.Forms.Control display;
+
+		/// <summary>
+		/// Xvfb resets when its last client leaves, and an update program that connects just then
+		/// finds no display: the test process keeps a connection of its own open.
+		/// </summary>
+		public static void HoldDisplay()
+		{
+			if (display == null)
+				display = new System.Windows.Forms.Control();
+		}
+
 		/// <summary>
 		/// Compiles a small client program of the given file version. When run, it writes its
 		/// version and its arguments to ran.txt beside itself.

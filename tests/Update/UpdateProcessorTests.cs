@@ -17,6 +17,7 @@ namespace Privifen.Tests.Update
 		private static string[] Run(params string[] args)
 		{
 			LocalEventLog.Use();
+			ClientExe.HoldDisplay();
 			string[] before = LocalEventLog.Entries();
 			ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + ExePath + "\" " + string.Join(" ", args.Select(a => "\"" + a + "\"")));
 			start.UseShellExecute = false;

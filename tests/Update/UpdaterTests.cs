@@ -20,6 +20,7 @@ namespace Privifen.Tests.Update
 		public UpdaterTests()
 		{
 			LocalEventLog.Use();
+			ClientExe.HoldDisplay();
 			string app = Directory.CreateDirectory(Path.Combine(folder.Path, "app")).FullName;
 			string server = Directory.CreateDirectory(Path.Combine(folder.Path, "server")).FullName;
 			clientPath = Path.Combine(app, "client.exe");

@@ -69,19 +69,27 @@ namespace Privifen.Library.Communications.Xrtd
 
 		private void DoListenInner()
 		{
+			pipe = CreatePipe();
 			while (!disposed)
 			{
-				pipe = new NamedPipeServerStream(PipeName, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances);
+				pipe.WaitForConnection();
+				NamedPipeServerStream connected = pipe;
+				// The next instance waits before this one closes, so a client always finds one.
+				pipe = CreatePipe();
 				try
 				{
-					pipe.WaitForConnection();
-					ReceiveRequest(pipe, CreateAdapter());
+					ReceiveRequest(connected, CreateAdapter());
 				}
 				finally
 				{
-					pipe.Dispose();
+					connected.Dispose();
 				}
 			}
+		}
+
+		private NamedPipeServerStream CreatePipe()
+		{
+			return new NamedPipeServerStream(PipeName, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances);
 		}
 
 		private void ReceiveRequest(NamedPipeServerStream stream, IProtocolAdapter adapter)
