@@ -1,3 +1,3 @@
-// The update programs that the tests start open the X display of xvfb-run; started beside other
-// tests that use it, their XOpenDisplay now and then fails. The tests run one at a time.
+// The tests share process-wide state (the Updater, the event log folder that they read back, the
+// display of xvfb-run): they run one at a time.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]

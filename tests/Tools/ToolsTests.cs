@@ -82,10 +82,13 @@ namespace Privifen.Tests.Tools
 				Assert.Equal(first.MachineId.ToString(), key.GetValue(MachineConfiguration.MachineIdValueName));
 			}
 
+			// Without the registry backup, the XML file keeps the identity; Load puts the backup back.
+			Registry.LocalMachine.DeleteSubKeyTree(@"Software\Privifen\Common\MachineProperties");
 			MachineConfiguration second = new MachineConfiguration();
 			second.Load();
 			Assert.Equal(first.MachineId, second.MachineId);
 			Assert.Equal(first.Name, second.Name);
+			Assert.NotNull(Registry.LocalMachine.OpenSubKey(@"Software\Privifen\Common\MachineProperties"));
 		}
 
 		private class Settings : NamedValueXmlHandler

@@ -9,7 +9,8 @@ namespace Privifen.Library.Data.Did {
     /// the row classes use, under the DataSet name NewDataSet.
     /// </summary>
     public partial class DataInterfaceDefinition : global::System.Data.DataSet {
-        private static readonly string didFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), didSubFolder);
+        private static readonly string didFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
+            didSubFolder.Replace('\\', Path.DirectorySeparatorChar));
 
         public DataInterfaceDefinitionDataTable DataInterfaceDefinitionDataTableProp {
             get { return this.tableDataInterfaceDefinition; }

@@ -109,7 +109,8 @@ namespace Privifen.Library.Tools.Persistence
 
 				string appDataDir = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
 				// For example, this gives CommonApplicationData\Privifen\Common\MachineConfig.xml.
-				string dakCommonDir = Path.Combine(appDataDir, dakConfigCommon);
+				// The sub-folder is written with Windows separators; other systems take their own.
+				string dakCommonDir = Path.Combine(appDataDir, dakConfigCommon.Replace('\\', Path.DirectorySeparatorChar));
 
                 // Directory creation is serialized across instances in this process.
                 lock (typeof(MachineConfiguration))
