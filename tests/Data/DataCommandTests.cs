@@ -11,7 +11,7 @@ namespace Privifen.Tests.Data
 {
 	public class DataCommandTests
 	{
-		private const string Scores =
+		internal const string Scores =
 			"<Scores>" +
 			"<Team><Name>Home</Name><Points>21</Points><Period>2</Period></Team>" +
 			"<Team><Name>Guest</Name><Points>14</Points><Period>2</Period></Team>" +

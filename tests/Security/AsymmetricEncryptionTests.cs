@@ -1,3 +1,4 @@
+using System;
 using System.Security.Cryptography;
 using System.Text;
 using Privifen.Library.Security;
@@ -7,11 +8,36 @@ namespace Privifen.Tests.Security
 {
 	public class AsymmetricEncryptionTests
 	{
+		private static void ReadKeySize()
+		{
+			AppDomain.CurrentDomain.SetData("size", AsymmetricCryptography.RSAKeySize);
+		}
+
+		/// <summary>The key size that a fresh application domain with this configuration file reads.</summary>
+		private static int KeySizeWith(string configurationFile)
+		{
+			AppDomainSetup setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = configurationFile };
+			AppDomain domain = AppDomain.CreateDomain("key size", null, setup);
+			try
+			{
+				domain.DoCallBack(ReadKeySize);
+				return (int)domain.GetData("size");
+			}
+			finally
+			{
+				AppDomain.Unload(domain);
+			}
+		}
+
 		[Fact]
 		public void KeySizeComesFromTheSetting()
 		{
-			// tests/App.config sets AsymmetricCryptographyKeySize to 1024; without it the size is 2048.
-			Assert.Equal(1024, AsymmetricCryptography.RSAKeySize);
+			using (TempFolder folder = new TempFolder())
+			{
+				Assert.Equal(1536, KeySizeWith(folder.File("with.config",
+					"<configuration><appSettings><add key=\"AsymmetricCryptographyKeySize\" value=\"1536\" /></appSettings></configuration>")));
+				Assert.Equal(2048, KeySizeWith(folder.File("without.config", "<configuration />")));
+			}
 		}
 
 		[Fact]

@@ -40,9 +40,13 @@ namespace Privifen.Tests.Security
 				}
 
 				helper.SaveServerKeyInfo(serverContainer, server.ToXmlString(false));
+				AuthorizationHeader signedByServer = new AuthorizationHeader { CallAuthorization = AsymmetricEncryption.CreateHash("call") };
+				signedByServer.Signature = AsymmetricEncryption.Sign(server, signedByServer.CallAuthorization);
 				using (ClientHelper loaded = new ClientHelper())
 				{
+					// The stored key is the server's.
 					Assert.True(loaded.LoadServerKeyInfo(serverContainer));
+					loaded.VerifySignature(signedByServer);
 				}
 
 				// The server sends the session key and IV encrypted to the client's key.
@@ -106,6 +110,7 @@ namespace Privifen.Tests.Security
 			Exception unknown = new System.Web.Services.Protocols.SoapException("451 Unknown client", System.Web.Services.Protocols.SoapException.ClientFaultCode);
 			Assert.Equal(SecurityCode.UnknownClient, HelperBase.GetSecurityCode(unknown));
 			Assert.Equal(SecurityCode.UnknownClient, HelperBase.GetSecurityCode(new InvalidOperationException("call failed", unknown)));
+			Assert.Equal(SecurityCode.NotAuthorized, HelperBase.GetSecurityCode(new System.Web.Services.Protocols.SoapException("System.Web.Services.Protocols.SoapException: 452 No session\n  at Service.Call ()", System.Web.Services.Protocols.SoapException.ClientFaultCode)));
 			Assert.Equal((SecurityCode)0, HelperBase.GetSecurityCode(new System.Web.Services.Protocols.SoapException("500 Server error", System.Web.Services.Protocols.SoapException.ServerFaultCode)));
 		}
 	}

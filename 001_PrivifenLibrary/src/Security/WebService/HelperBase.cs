@@ -82,8 +82,8 @@ namespace Privifen.Library.Security.WebService
     }
 
     /// <summary>
-    /// The security code that a SOAP fault's text starts with, as in "451 Unknown client"; 0 for
-    /// any other failure.
+    /// The security code that a SOAP fault's message starts with, as in "451 Unknown client" (the
+    /// server may put the name of its exception before it); 0 for any other failure.
     /// </summary>
     public static SecurityCode GetSecurityCode(Exception e)
     {
@@ -95,7 +95,13 @@ namespace Privifen.Library.Security.WebService
           continue;
         }
 
-        string[] words = soapException.Message.Trim().Split(' ');
+        string message = soapException.Message.Split('\n')[0];
+        int typeEnd = message.LastIndexOf("Exception: ");
+        if (typeEnd >= 0)
+        {
+          message = message.Substring(typeEnd + "Exception: ".Length);
+        }
+        string[] words = message.Trim().Split(' ');
         int code;
         if (int.TryParse(words[0], out code) && Enum.IsDefined(typeof(SecurityCode), code))
         {

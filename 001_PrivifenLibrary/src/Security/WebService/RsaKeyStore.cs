@@ -30,8 +30,9 @@ namespace Privifen.Library.Security.WebService
     {
       using (RSACryptoServiceProvider provider = new RSACryptoServiceProvider(GetParameters(containerName, CspProviderFlags.NoFlags)))
       {
-        provider.PersistKeyInCsp = true;
         provider.FromXmlString(keyInfo);
+        // Set after the import, so that the container keeps the imported key under Mono too.
+        provider.PersistKeyInCsp = true;
       }
     }
 
