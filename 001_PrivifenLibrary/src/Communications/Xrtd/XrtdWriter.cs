@@ -39,29 +39,28 @@ namespace Privifen.Library.Communications.Xrtd
 		/// <param name="request">Request to output.</param>
 		public void WriteRequest(XrtdRequest request)
 		{
-			textWriter.Write(request.ToString()); // Write headers
-			if (request.Body != null)
-			{
-				int length = (int)request.Body.Length;
-				if (length > 0) // Write body
-				{
-					byte[] buffer = new byte[length];
-					request.Body.Read(buffer, 0, length);
-					textWriter.Write(encoding.GetChars(buffer, 0, length));
-				}
-			}
+			WriteMessage(request);
 		}
-		
+
+		/// <summary>
+		/// Output an XRTD response to a stream.
+		/// </summary>
+		/// <param name="response">Response to output.</param>
 		public void WriteResponse(XrtdResponse response)
 		{
-			textWriter.Write(response.ToString()); // Write headers
-			if (response.Body != null)
+			WriteMessage(response);
+		}
+
+		private void WriteMessage(XrtdMessage message)
+		{
+			textWriter.Write(message.ToString()); // Write headers
+			if (message.Body != null)
 			{
-				int length = (int)response.Body.Length;
+				int length = (int)message.Body.Length;
 				if (length > 0) // Write body
 				{
 					byte[] buffer = new byte[length];
-					response.Body.Read(buffer, 0, length);
+					message.Body.Read(buffer, 0, length);
 					textWriter.Write(encoding.GetChars(buffer, 0, length));
 				}
 			}
