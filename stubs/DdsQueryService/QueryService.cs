@@ -41,6 +41,7 @@ namespace Privifen.Stubs.DdsQueryService
 		private static readonly Dictionary<long, DataCommand> queries = new Dictionary<long, DataCommand>();
 		private static long lastQueryId;
 		private static readonly string serverKey = RsaKeyStore.LoadKeyInfo(ServerKeyContainer, true, true);
+		private static readonly HelperBase hashing = new HelperBase { ExtraSerializedTypes = new Type[] { typeof(DataCommand) } };
 
 		public ClientIdentificationHeader ClientIdentificationInfo;
 		public AuthorizationHeader AuthorizationInfo;
@@ -234,8 +235,6 @@ namespace Privifen.Stubs.DdsQueryService
 			}
 			CheckSignature(clientKey, AuthorizationInfo.CallAuthorization, AuthorizationInfo.Signature);
 
-			HelperBase hashing = new HelperBase();
-			hashing.ExtraSerializedTypes = new Type[] { typeof(DataCommand) };
 			CheckSignature(clientKey, hashing.CreateParametersHash(parameters), ParameterSigningInfo.Signature);
 			return session;
 		}

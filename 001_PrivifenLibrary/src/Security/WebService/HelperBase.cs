@@ -7,8 +7,7 @@ namespace Privifen.Library.Security.WebService
   using System.Security.Cryptography;
   using System.Web.Services.Protocols;
   using System.Xml;
-
-  using Privifen.Library.Xml;
+  using System.Xml.Serialization;
 
   /// <summary>
   /// Keys, session and hashing shared by the helpers of the signed web-service calls.
@@ -23,6 +22,7 @@ namespace Privifen.Library.Security.WebService
     protected SymmetricEncryption symmetricEncryption = new SymmetricEncryption();
 
     Type[] extraSerializedTypes = new Type[0];
+    XmlSerializer parametersSerializer;
 
     #endregion
 
@@ -34,7 +34,11 @@ namespace Privifen.Library.Security.WebService
     public Type[] ExtraSerializedTypes
     {
       get { return extraSerializedTypes; }
-      set { extraSerializedTypes = value; }
+      set
+      {
+        extraSerializedTypes = value;
+        parametersSerializer = null;
+      }
     }
 
     public virtual void Dispose()
@@ -117,8 +121,13 @@ namespace Privifen.Library.Security.WebService
     /// </summary>
     public byte[] CreateParametersHash(object[] parameters)
     {
+      // One serializer for each set of extra types.
+      if (parametersSerializer == null)
+      {
+        parametersSerializer = new XmlSerializer(typeof(object[]), ExtraSerializedTypes);
+      }
       MemoryStream stream = new MemoryStream();
-      XmlSerializerCache.GetXmlSerializer(typeof(object[]), ExtraSerializedTypes).Serialize(stream, parameters);
+      parametersSerializer.Serialize(stream, parameters);
       return AsymmetricEncryption.CreateHash(stream.ToArray());
     }
 
