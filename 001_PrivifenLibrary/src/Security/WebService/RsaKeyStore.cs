@@ -41,14 +41,16 @@ namespace Privifen.Library.Security.WebService
     /// </summary>
     public static string LoadKeyInfo(string containerName)
     {
-      if (!IsKeyStored(containerName))
+      try
+      {
+        using (RSACryptoServiceProvider provider = new RSACryptoServiceProvider(GetParameters(containerName, CspProviderFlags.UseExistingKey)))
+        {
+          return provider.ToXmlString(!provider.PublicOnly);
+        }
+      }
+      catch (CryptographicException)
       {
         return null;
-      }
-
-      using (RSACryptoServiceProvider provider = new RSACryptoServiceProvider(GetParameters(containerName, CspProviderFlags.UseExistingKey)))
-      {
-        return provider.ToXmlString(!provider.PublicOnly);
       }
     }
 
