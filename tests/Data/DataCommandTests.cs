@@ -70,11 +70,15 @@ namespace Privifen.Tests.Data
 				using (OdbcConnection setup = new OdbcConnection(connection))
 				{
 					setup.Open();
-					foreach (string sql in new[] {
-						"CREATE TABLE scores (name TEXT, points INTEGER)",
-						"INSERT INTO scores VALUES ('Home', 21)", "INSERT INTO scores VALUES ('Guest', 14)", "INSERT INTO scores VALUES ('Away', 30)" })
-						using (OdbcCommand create = new OdbcCommand(sql, setup))
-							create.ExecuteNonQuery();
+					using (OdbcCommand create = new OdbcCommand("CREATE TABLE scores (name TEXT, points INTEGER)", setup))
+						create.ExecuteNonQuery();
+					foreach (object[] row in new[] { new object[] { "Home", 21 }, new object[] { "Guest", 14 }, new object[] { "Away", 30 } })
+						using (OdbcCommand insert = new OdbcCommand("INSERT INTO scores VALUES (?, ?)", setup))
+						{
+							insert.Parameters.AddWithValue("name", row[0]);
+							insert.Parameters.AddWithValue("points", row[1]);
+							insert.ExecuteNonQuery();
+						}
 				}
 
 				DataCommand command = new DataCommand(KnownProvider.OdbcDatabase, connection, "SELECT name, points FROM scores WHERE points > ? AND name <> ? ORDER BY name");

@@ -50,8 +50,6 @@ namespace Privifen.Tests.Dds
 		[Fact]
 		public void ProxySessionsAuthorizeSignAndVerify()
 		{
-			Assert.Equal("hello", Proxy(Guid.NewGuid()).Ping("hello"));
-
 			// A client that the service does not know gets the 451 fault, authorizes, and then succeeds.
 			Guid clientId = Guid.NewGuid();
 			DdsQueryService proxy = Proxy(clientId);

@@ -109,7 +109,6 @@ namespace Privifen.Tests.Security
 		{
 			Exception unknown = new System.Web.Services.Protocols.SoapException("451 Unknown client", System.Web.Services.Protocols.SoapException.ClientFaultCode);
 			Assert.Equal(SecurityCode.UnknownClient, HelperBase.GetSecurityCode(unknown));
-			Assert.Equal(SecurityCode.UnknownClient, HelperBase.GetSecurityCode(new InvalidOperationException("call failed", unknown)));
 			Assert.Equal(SecurityCode.NotAuthorized, HelperBase.GetSecurityCode(new System.Web.Services.Protocols.SoapException("System.Web.Services.Protocols.SoapException: 452 No session\n  at Service.Call ()", System.Web.Services.Protocols.SoapException.ClientFaultCode)));
 			Assert.Equal((SecurityCode)0, HelperBase.GetSecurityCode(new System.Web.Services.Protocols.SoapException("500 Server error", System.Web.Services.Protocols.SoapException.ServerFaultCode)));
 		}

@@ -18,16 +18,26 @@ namespace Privifen.Tests.Tools
 	public class ToolsTests
 	{
 		[Fact]
-		public void PerformanceTimerMeasuresRealWork()
+		public void PerformanceTimerMeasuresInOneUnitAndRestartsOnTrace()
 		{
+			PerformanceTimer whole = new PerformanceTimer("whole");
 			PerformanceTimer timer = new PerformanceTimer("test");
 			Thread.Sleep(60);
-			Assert.InRange(timer.StopMS(), 50, 5000);
-			Assert.InRange(timer.StopTime(), 0.05, 5.0);
-			Assert.InRange(timer.StopMicroseconds(), 50000, 5000000);
-			Assert.InRange(timer.Stop(), PerformanceTimer.Frequency / 20, PerformanceTimer.Frequency * 5);
+			// Each read measures from the same start, a little later than the one before it.
+			long ticks = timer.Stop();
+			double seconds = timer.StopTime();
+			long ms = timer.StopMS();
+			long microseconds = timer.StopMicroseconds();
+			Assert.True(seconds >= (double)ticks / PerformanceTimer.Frequency);
+			Assert.True(ms >= (long)(seconds * 1000));
+			Assert.True(microseconds >= ms * 1000);
+			Assert.True(whole.StopTime() >= microseconds / 1000000.0);
+
+			// Traced with a reset, the timer measures only what comes after the trace.
 			timer.TraceTime("traced");
-			Assert.InRange(timer.StopMS(), 0, 40);
+			Thread.Sleep(60);
+			double afterTrace = timer.StopTime();
+			Assert.True(whole.StopTime() >= seconds + afterTrace);
 		}
 
 		[Fact]

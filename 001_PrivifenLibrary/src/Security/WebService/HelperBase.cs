@@ -91,26 +91,23 @@ namespace Privifen.Library.Security.WebService
     /// </summary>
     public static SecurityCode GetSecurityCode(Exception e)
     {
-      for (; e != null; e = e.InnerException)
+      SoapException soapException = e as SoapException;
+      if (soapException == null || soapException.Message == null)
       {
-        SoapException soapException = e as SoapException;
-        if (soapException == null || soapException.Message == null)
-        {
-          continue;
-        }
+        return 0;
+      }
 
-        string message = soapException.Message.Split('\n')[0];
-        int typeEnd = message.LastIndexOf("Exception: ");
-        if (typeEnd >= 0)
-        {
-          message = message.Substring(typeEnd + "Exception: ".Length);
-        }
-        string[] words = message.Trim().Split(' ');
-        int code;
-        if (int.TryParse(words[0], out code) && Enum.IsDefined(typeof(SecurityCode), code))
-        {
-          return (SecurityCode)code;
-        }
+      string message = soapException.Message.Split('\n')[0];
+      int typeEnd = message.LastIndexOf("Exception: ");
+      if (typeEnd >= 0)
+      {
+        message = message.Substring(typeEnd + "Exception: ".Length);
+      }
+      string[] words = message.Trim().Split(' ');
+      int code;
+      if (int.TryParse(words[0], out code) && Enum.IsDefined(typeof(SecurityCode), code))
+      {
+        return (SecurityCode)code;
       }
 
       return 0;

@@ -9,18 +9,12 @@ namespace Privifen.Library.Security.WebService
   [Serializable()]
   public class SecureClientInfoDataSet : DataSet
   {
-    public SecureClientInfoDataSet()
-    {
-      this.DataSetName = "SecureClientInfoDataSet";
-      this.Tables.Add(new SecureClientInfoDataTable());
-    }
-
     public class SecureClientInfoDataTable : TypedTableBase<SecureClientInfoRow>
     {
       public SecureClientInfoDataTable()
       {
         this.TableName = "SecureClientInfo";
-        DataColumn clientId = this.Columns.Add("ClientId", typeof(Guid));
+        this.Columns.Add("ClientId", typeof(Guid));
         this.Columns.Add("Name", typeof(string));
         this.Columns.Add("Address", typeof(string));
         this.Columns.Add("PublicKeyInfo", typeof(string));
@@ -28,7 +22,6 @@ namespace Privifen.Library.Security.WebService
         this.Columns.Add("Flags", typeof(int));
         this.Columns.Add("StartDate", typeof(DateTime));
         this.Columns.Add("EndDate", typeof(DateTime));
-        this.PrimaryKey = new DataColumn[] { clientId };
       }
 
       protected override Type GetRowType()

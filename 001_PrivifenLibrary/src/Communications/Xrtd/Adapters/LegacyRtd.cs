@@ -4,8 +4,8 @@ using System.IO;
 namespace Privifen.Library.Communications.Xrtd.Adapters
 {
 	/// <summary>
-	/// Adapter of the legacy RTD protocol (Protocol=rtd). The legacy RTD wire format is not part
-	/// of this code, so its messages are not read here.
+	/// Adapter of the legacy RTD protocol (Protocol=rtd). It reads no messages: the legacy RTD
+	/// wire format is defined nowhere in the project.
 	/// </summary>
 	public class LegacyRtd : ProtocolAdapterBase
 	{
@@ -24,22 +24,22 @@ namespace Privifen.Library.Communications.Xrtd.Adapters
 
 		public override XrtdRequest ProcessMessage(byte[] message)
 		{
-			throw NotPartOfThisCode();
+			throw WireFormatNotDefined();
 		}
 
 		public override XrtdRequest ProcessMessage(Stream message)
 		{
-			throw NotPartOfThisCode();
+			throw WireFormatNotDefined();
 		}
 
 		public override XrtdMessageCollection ProcessData(byte[] data, int bytes)
 		{
-			throw NotPartOfThisCode();
+			throw WireFormatNotDefined();
 		}
 
-		private static NotSupportedException NotPartOfThisCode()
+		private static NotSupportedException WireFormatNotDefined()
 		{
-			return new NotSupportedException("The legacy RTD wire format is not part of this code.");
+			return new NotSupportedException("The legacy RTD wire format is not defined.");
 		}
 	}
 }
