@@ -173,9 +173,11 @@ namespace Privifen.Tests.Tools
 		}
 
 		public class Item { public string Name; }
+		public class Shape { }
+		public class Circle : Shape { public int Radius; }
 
 		[Fact]
-		public void XmlSerializerCacheKeepsOneSerializerPerType()
+		public void XmlSerializerCacheKeepsOneSerializerPerWhatItIsBuiltFrom()
 		{
 			XmlSerializer serializer = XmlSerializerCache.GetXmlSerializer(typeof(Item));
 			Assert.Same(serializer, XmlSerializerCache.GetXmlSerializer(typeof(Item)));
@@ -183,6 +185,18 @@ namespace Privifen.Tests.Tools
 			StringWriter writer = new StringWriter();
 			serializer.Serialize(writer, new Item { Name = "x" });
 			Assert.Contains("<Name>x</Name>", writer.ToString());
+
+			// Extra types and namespaces make serializers of their own.
+			XmlSerializerCache.GetXmlSerializer(typeof(Shape));
+			XmlSerializer shapes = XmlSerializerCache.GetXmlSerializer(typeof(Shape), new[] { typeof(Circle) });
+			Assert.Same(shapes, XmlSerializerCache.GetXmlSerializer(typeof(Shape), new[] { typeof(Circle) }));
+			writer = new StringWriter();
+			shapes.Serialize(writer, new Circle { Radius = 2 });
+			Assert.Contains("<Radius>2</Radius>", writer.ToString());
+			XmlSerializerCache.GetXmlSerializer(typeof(Item), "urn:first");
+			writer = new StringWriter();
+			XmlSerializerCache.GetXmlSerializer(typeof(Item), "urn:second").Serialize(writer, new Item { Name = "y" });
+			Assert.Contains("urn:second", writer.ToString());
 		}
 	}
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using Privifen.V7000.INI;
 using Privifen.V7000.StatsInterface;
@@ -17,8 +18,8 @@ namespace Privifen.Tests.V7000
 					"[configuration]\nservice = Scores\nSIGN=Main\nGRIDROWS=2\nGRIDCOLS=2\nREQUESTPORT=5000\nSIGNCOLOR=3\n" +
 					"[CELL1]\nNAME=Intro\nTYPE=Play Sequence\nCATEGORY=Game\nPATH=c:\\seq\\intro.seq\nMODE=Loop\n" +
 					"[CELL2]\nNAME=Window\nTYPE=Window Control\nCATEGORY=Game\nMODE=Show\nWINDOWNUMBER=4\nROW=1\nCOL=2\n" +
-					"[CELL3]\nNAME=Script\nTYPE=Scripting\nCATEGORY=Misc\nPATH=run.vbs\n" +
-					"[CELL4]\nNAME=Nothing\nTYPE=play sequence\n");
+					"[CELL3]\nNAME=Nothing\nTYPE=play sequence\n" +
+					"[CELL4]\nNAME=Script\nTYPE=Scripting\nCATEGORY=Misc\nPATH=run.vbs\n");
 
 				V7K_DCP page = new V7K_DCP();
 				page.Load(file);
@@ -28,13 +29,20 @@ namespace Privifen.Tests.V7000
 				Assert.Equal(5000, page.RequestPort);
 				Assert.Equal(3, page.SignColorTech);
 				Assert.Equal(0, page.SignPixelTech);
-				// The fourth cell's TYPE is not an exact match, so it loads as None and is left out.
-				Assert.Equal(3, page.Cells.Count);
+				// The third cell's TYPE is not an exact match: it loads as a plain None button in its own slot.
+				Assert.Equal(4, page.Cells.Count);
 				V7PlaySeqButton play = Assert.IsType<V7PlaySeqButton>(page.Cells[0]);
 				Assert.Equal("c:\\seq\\intro.seq", play.Filepath);
 				V7WindowControlButton window = Assert.IsType<V7WindowControlButton>(page.Cells[1]);
 				Assert.Equal(new[] { 4, 1, 2 }, new[] { window.WndNumber, window.Row, window.Column });
-				Assert.Equal("run.vbs", Assert.IsType<V7ScriptingButton>(page.Cells[2]).Filepath);
+				Assert.Equal(V7ButtonType.None, Assert.IsType<V7K_Button>(page.Cells[2]).BtnType);
+				Assert.Equal("run.vbs", Assert.IsType<V7ScriptingButton>(page.Cells[3]).Filepath);
+
+				// Saved in place and loaded again into the same page, every cell keeps its slot.
+				List<V7K_Button> cells = new List<V7K_Button>(page.Cells);
+				page.Save();
+				page.Load();
+				Assert.Equal(cells, page.Cells);
 
 				page.Filename = folder.File("copy.dcp");
 				page.Save();

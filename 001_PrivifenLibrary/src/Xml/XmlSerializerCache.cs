@@ -26,18 +26,18 @@ namespace Privifen.Library.Xml
 		/// <returns>An instance of an XmlSerializer.</returns>
 		public static XmlSerializer GetXmlSerializer(Type objType, string defaultNamespace)
 		{
-			// Serializers are keyed by type name only, so a later call with a different namespace
-			// or different extra types gets the serializer built first.
+			// Serializers are keyed by all they are built from: here the type and the namespace.
+			string key = objType.AssemblyQualifiedName + " xmlns=" + defaultNamespace;
 			lock (xmlSerializers)
 			{
-				XmlSerializer serializer = (XmlSerializer)xmlSerializers[objType.FullName];
+				XmlSerializer serializer = (XmlSerializer)xmlSerializers[key];
 				if (serializer != null)
 				{
 					return serializer;
 				}
 					
 				serializer = new XmlSerializer(objType, defaultNamespace);
-				xmlSerializers[objType.FullName] = serializer;
+				xmlSerializers[key] = serializer;
 				return serializer;
 			}
 		}
@@ -49,17 +49,22 @@ namespace Privifen.Library.Xml
 		public static XmlSerializer GetXmlSerializer(Type objType, Type[] extraSerializedTypes)
 		{
 			// The lock on the shared table makes concurrent first calls build and store only one
-			// serializer per type.
+			// serializer per type and extra types.
+			string key = objType.AssemblyQualifiedName;
+			foreach (Type extraType in extraSerializedTypes ?? new Type[0])
+			{
+				key += " +" + extraType.AssemblyQualifiedName;
+			}
 			lock (xmlSerializers)
 			{
-				XmlSerializer serializer = (XmlSerializer)xmlSerializers[objType.FullName];
+				XmlSerializer serializer = (XmlSerializer)xmlSerializers[key];
 				if (serializer != null)
 				{
 					return serializer;
 				}
 					
 				serializer = new XmlSerializer(objType, extraSerializedTypes);
-				xmlSerializers[objType.FullName] = serializer;
+				xmlSerializers[key] = serializer;
 				return serializer;
 			}
 		}

@@ -340,6 +340,7 @@ namespace Privifen.V7000.INI
             SignPixelTech = reader.ReadInteger( "CONFIGURATION", "SIGNPIXEL", 0 );
             
             // Load the Cells
+            Cells.Clear();
             V7K_Button temp = new V7K_Button();
             // Cell sections are numbered from 1 and up to GridRows times GridColumns. Example: 3
             // rows by 4 columns reads CELL1 to CELL12.
@@ -368,6 +369,12 @@ namespace Privifen.V7000.INI
                     V7ScriptingButton psb = new V7ScriptingButton();
                     psb.Load(cell, reader);
                     Cells.Add(psb);
+                }
+                else
+                {
+                    V7K_Button button = new V7K_Button();
+                    button.Load(cell, reader);
+                    Cells.Add(button);
                 }
             }
         }
