@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.Odbc;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using Privifen.Library.Data;
 using Xunit;
 
@@ -119,6 +120,12 @@ namespace Privifen.Tests.Data
 			clone.Parameters[0].ParameterValue = 3;
 			Assert.False(clone == command);
 			Assert.Equal("period=2&team=Home", command.Parameters.ToString());
+
+			// Typed parameter values come back typed from a node as well.
+			command.Parameters[0].ParameterValue = new DateTime(2020, 5, 1);
+			XmlDocument document = new XmlDocument();
+			document.LoadXml(command.ToXmlString());
+			Assert.Equal(new DateTime(2020, 5, 1), DataCommand.FromXmlNode(document.DocumentElement).Parameters[0].ParameterValue);
 		}
 
 		[Fact]

@@ -30,19 +30,22 @@ namespace Privifen.Tests.Dds
 		[Fact]
 		public void DataCommandsRunOnTheServiceAndAreUnregisteredWhenStopped()
 		{
-			DataCommand command = new DataCommand(KnownProvider.XmlFile, service.Url, "SELECT Name, Points FROM Team WHERE Period = @period ORDER BY Name");
+			// A line break in the command is signed as the service reads it.
+			DataCommand command = new DataCommand(KnownProvider.XmlFile, service.Url, "SELECT Name, Points\r\nFROM Team WHERE Period = @period ORDER BY Name");
 			command.AddParameter("period", 2);
 			Assert.True(command.IsDds());
 
 			DataSet results = command.ExecuteQuery();
 			Assert.Equal(new[] { "Guest", "Home" }, results.Tables[0].Rows.Cast<DataRow>().Select(r => (string)r["Name"]));
-			long queryId = Convert.ToInt64(results.ExtendedProperties[DataCommand.QueryIdValueName]);
+			long firstId = Convert.ToInt64(results.ExtendedProperties[DataCommand.QueryIdValueName]);
+			long queryId = Convert.ToInt64(command.ExecuteQuery().ExtendedProperties[DataCommand.QueryIdValueName]);
 
 			command.Stop();
 			DdsQueryService other = Proxy(Guid.NewGuid());
 			other.Authorize();
 			other.StartSession();
-			// The query is gone: the client unregistered it.
+			// Both queries are gone: the second run unregistered the first, and Stop the second.
+			Assert.Throws<SoapException>(() => other.UnregisterQuery(firstId));
 			Assert.Throws<SoapException>(() => other.UnregisterQuery(queryId));
 			command.Dispose();
 		}

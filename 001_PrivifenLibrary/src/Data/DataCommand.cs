@@ -571,8 +571,8 @@ namespace Privifen.Library.Data
         /// <returns>Returns an instance of DataCommand.</returns>
         public static DataCommand FromXmlNode(XmlNode commandNode)
         {
-            XmlSerializer serializer = new XmlSerializer(typeof(DataCommand));
-            return (DataCommand)serializer.Deserialize(new XmlNodeReader(commandNode));
+            // Read as text: through an XmlNodeReader, Mono's XmlSerializer ignores xsi:type.
+            return FromXmlString(commandNode.OuterXml);
         }
 
         #endregion

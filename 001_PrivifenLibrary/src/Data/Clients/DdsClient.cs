@@ -39,17 +39,22 @@ namespace Privifen.Library.Data.Clients
 			this.disposed = true;
 		}
 
+		public override void Stop()
+		{
+			UnregisterQuery();
+			base.Stop();
+		}
+
 		/// <summary>
 		/// The service forgets the query that it registered for the command.
 		/// </summary>
-		public override void Stop()
+		private void UnregisterQuery()
 		{
 			if (this.queryService != null && this.command.queryId != 0)
 			{
 				this.queryService.UnregisterQuery(this.command.queryId);
 				this.command.queryId = 0;
 			}
-			base.Stop();
 		}
 
 		/// <summary>
@@ -80,6 +85,8 @@ namespace Privifen.Library.Data.Clients
 				this.queryService = service;
 			}
 
+			// A command keeps one query registered: the one of an earlier run goes first.
+			UnregisterQuery();
 			DataSet results = this.queryService.ExecuteQuery(this.command);
 			if (results != null && results.ExtendedProperties.Contains(DataCommand.QueryIdValueName))
 			{

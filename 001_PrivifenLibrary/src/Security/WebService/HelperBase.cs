@@ -5,6 +5,7 @@ namespace Privifen.Library.Security.WebService
   using System.IO;
   using System.Security;
   using System.Security.Cryptography;
+  using System.Text;
   using System.Web.Services.Protocols;
   using System.Xml;
   using System.Xml.Serialization;
@@ -123,9 +124,11 @@ namespace Privifen.Library.Security.WebService
       {
         parametersSerializer = new XmlSerializer(typeof(object[]), ExtraSerializedTypes);
       }
-      MemoryStream stream = new MemoryStream();
-      parametersSerializer.Serialize(stream, parameters);
-      return AsymmetricEncryption.CreateHash(stream.ToArray());
+      StringWriter writer = new StringWriter();
+      parametersSerializer.Serialize(writer, parameters);
+      // XML hands a reader every line break as LF, so the hash takes them in that one form.
+      string xml = writer.ToString().Replace("\r\n", "\n").Replace('\r', '\n');
+      return AsymmetricEncryption.CreateHash(Encoding.UTF8.GetBytes(xml));
     }
 
     public byte[] PollCreateParametersHash(object[] parameters)
