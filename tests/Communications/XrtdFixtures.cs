@@ -22,7 +22,9 @@ namespace Privifen.Tests.Communications
 			Received.Set();
 			XrtdResponse response = new XrtdResponse();
 			response.StatusCode = XrtdStatus.CodeOk;
-			response.Body = new MemoryStream(Encoding.ASCII.GetBytes("pong"));
+			// Written by the agent, the body is left at its end.
+			response.Body = new MemoryStream();
+			response.Body.Write(Encoding.ASCII.GetBytes("pong"), 0, 4);
 			return response;
 		}
 

@@ -50,6 +50,14 @@ namespace Privifen.Tests.Communications
 			read = null;
 			request = new XrtdReader(new MemoryStream(stream.ToArray()), Encoding.ASCII).ReadRequest();
 			Assert.Equal("42 points", Encoding.ASCII.GetString(((MemoryStream)request.Body).ToArray()));
+
+			// Written a second time, now to a stream, a message keeps its body.
+			request = NewRequest();
+			new XrtdWriter(new StringBuilder()).WriteRequest(request);
+			stream = new MemoryStream();
+			new XrtdWriter(stream, Encoding.ASCII).WriteRequest(request);
+			request = new XrtdReader(new MemoryStream(stream.ToArray()), Encoding.ASCII).ReadRequest();
+			Assert.Equal("42 points", Encoding.ASCII.GetString(((MemoryStream)request.Body).ToArray()));
 		}
 
 		[Fact]

@@ -38,11 +38,12 @@ namespace Privifen.Tests.Communications
 			engine.Start();
 			using (TcpClient client = Net.Connect(port))
 			{
-				string reply = Net.Send(client, "PING /status?zone=north&method=ping\r\nUser-Agent: test\r\nName: board\r\nContent-Length: 5\r\n\r\nhello", "pong");
+				string reply = Net.Send(client, "PING /status?zone=north&by=Norworth%20%26%20Von&method=ping\r\nUser-Agent: test\r\nName: board\r\nContent-Length: 5\r\n\r\nhello", "pong");
 				XrtdRequest request = agent.Wait();
 				Assert.Equal("PING", request.Method);
 				Assert.Equal("/status", request.Url);
 				Assert.Equal("north", request.Headers["zone"]);
+				Assert.Equal("Norworth & Von", request.Headers["by"]);
 				Assert.Equal("board", request.Headers["Name"]);
 				Assert.Equal("localhost", request.Host);
 				Assert.Equal("hello", agent.Body);
@@ -98,7 +99,9 @@ namespace Privifen.Tests.Communications
 
 				client.Client.ReceiveTimeout = 10000;
 				IPEndPoint from = null;
-				Assert.StartsWith("RESPONSE 200 OK", Encoding.ASCII.GetString(client.Receive(ref from)));
+				string reply = Encoding.ASCII.GetString(client.Receive(ref from));
+				Assert.StartsWith("RESPONSE 200 OK", reply);
+				Assert.EndsWith("\r\n\r\npong", reply);
 			}
 		}
 
@@ -121,7 +124,9 @@ namespace Privifen.Tests.Communications
 				request.UserAgent = "test";
 				request.Headers["Name"] = host;
 				request.ContentLength = "3";
-				request.Body = new System.IO.MemoryStream(Encoding.ASCII.GetBytes("abc"));
+				// Left at its end, as Sign leaves it.
+				request.Body = new System.IO.MemoryStream();
+				request.Body.Write(Encoding.ASCII.GetBytes("abc"), 0, 3);
 
 				XrtdResponse response = sender.DispatchRequest(null, request);
 

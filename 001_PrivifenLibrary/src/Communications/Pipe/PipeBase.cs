@@ -24,9 +24,8 @@ namespace Privifen.Library.Communications.Pipe {
 		/// Internal constructor.
 		/// </summary>
 		protected PipeBase(string pipeName) {
-			// The name goes through the property setter so the IsStarted check runs; a subclass
-			// whose IsStarted reads its own fields sees them unset at this point.
-			PipeName = pipeName;
+			// Set directly: the setter refuses while IsStarted, and a client is always started.
+			this.pipeName = pipeName;
 		}
 
 		/// <summary>

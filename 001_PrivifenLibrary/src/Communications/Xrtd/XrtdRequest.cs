@@ -96,13 +96,12 @@ namespace Privifen.Library.Communications.Xrtd
 				{
 					url = value.Substring(0, queryStart);
 					string queryString = value.Substring(queryStart+1, value.Length-(queryStart+1));
-					queryString = XrtdMessage.HexUnescape(queryString);
 					string[] parts = queryString.Split('&');
 					for(int i=0; i<parts.Length; i++)
 					{
 						queryStart = parts[i].IndexOf('=');
 						if(queryStart <= 0) continue;
-						Headers.Add(parts[i].Substring(0, queryStart).Trim(), parts[i].Substring(queryStart+1, parts[i].Length-(queryStart+1)).Trim());
+						Headers.Add(XrtdMessage.HexUnescape(parts[i].Substring(0, queryStart)).Trim(), XrtdMessage.HexUnescape(parts[i].Substring(queryStart+1, parts[i].Length-(queryStart+1))).Trim());
 					}
 					string newMethod = Headers["method"];
 					if(newMethod != null)

@@ -71,7 +71,7 @@ namespace Privifen.Library.Communications.Xrtd
 			if(Body != null) return;
 			if(StatusCode < 300)
 			{
-				if(StatusCode == XrtdStatus.CodeOk && Body == null) StatusCode = XrtdStatus.CodeNoContent;
+				if(StatusCode == XrtdStatus.CodeOk && Body == null) SetStatus(XrtdStatus.CodeNoContent);
 				return;
 			}
 			StringBuilder page = new StringBuilder();

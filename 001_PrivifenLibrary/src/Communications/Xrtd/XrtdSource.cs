@@ -87,7 +87,7 @@ namespace Privifen.Library.Communications.Xrtd
         {
             XmlNode transportAttr = node.Attributes.GetNamedItem("transport");
             if (transportAttr != null)
-                transport = transportAttr.Value;
+                Transport = transportAttr.Value;
         }
 
         /// <summary>

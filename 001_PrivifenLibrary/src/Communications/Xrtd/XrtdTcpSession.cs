@@ -163,8 +163,8 @@ namespace Privifen.Library.Communications.Xrtd
 			// Send the body, if any
 			if (response.Body != null)
 			{
-				// The body is streamed from its current position in 4096-byte chunks after the
-				// headers.
+				// The body is streamed from its start in 4096-byte chunks after the headers.
+				response.Body.Position = 0;
 				long bytesLeft = response.Body.Length;
 				if (bytesLeft > 0)
 				{

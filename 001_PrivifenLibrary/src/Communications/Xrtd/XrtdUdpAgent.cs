@@ -52,9 +52,13 @@ namespace Privifen.Library.Communications.Xrtd
 
 					byte[] bytes = Encoding.ASCII.GetBytes(request.ToString());
 					int sendBytes = client.Send(bytes, bytes.Length, remoteEP);
-					// The body follows as separate datagrams of at most 8192 bytes each, after the
-					// header datagram.
-					if ( request.Body != null ) client.Send ( request.Body, remoteEP );
+					// The body follows from its start as separate datagrams of at most 8192 bytes
+					// each, after the header datagram.
+					if ( request.Body != null )
+					{
+						request.Body.Position = 0;
+						client.Send ( request.Body, remoteEP );
+					}
 					string msg = String.Format ( "INFO: XrtdUdpAgent.DoRequest() sent {0} bytes to {1}:{2}", 
 						sendBytes , destAddr, uri.Port );
 					System.Diagnostics.Trace.WriteLine(msg);

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Text;
 using System.Threading;
 using System.Net;
@@ -162,9 +163,11 @@ namespace Privifen.Library.Communications.Xrtd
 							XrtdResponse response = DispatchRequest(request);
 							if (response != null)
 							{
-								byte[] x = Encoding.ASCII.GetBytes(response.ToString());
-								// The reply goes back as ASCII to the exact endpoint the request
-								// came from.
+								MemoryStream reply = new MemoryStream();
+								response.WriteTo(reply);
+								byte[] x = reply.ToArray();
+								// The whole reply, its headers as ASCII and then its body, goes
+								// back to the exact endpoint the request came from.
 								client.Send(x, x.Length, endPoint);
 								response.Dispose();
 								response = null;

@@ -60,10 +60,12 @@ namespace Privifen.Library.Communications.Xrtd
 				if (length > 0) // Write body
 				{
 					byte[] buffer = new byte[length];
-					message.Body.Read(buffer, 0, length);
+					message.Body.Position = 0;
+					length = message.Body.Read(buffer, 0, length);
 					textWriter.Write(encoding.GetChars(buffer, 0, length));
 				}
 			}
+			textWriter.Flush();
 		}
 	}
 }
