@@ -1,5 +1,6 @@
 using System;
 using System.CodeDom.Compiler;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Microsoft.CSharp;
@@ -45,23 +46,44 @@ namespace Privifen.Tests.Update
 
 		/// <summary>
 		/// Compiles a small client program of the given file version. When run, it writes its
-		/// version and its arguments to ran.txt beside itself.
+		/// version and its arguments to ran.txt beside itself, then runs until it is stopped or
+		/// its folder is gone (a minute at most).
 		/// </summary>
 		public static void Compile(string path, string version)
 		{
+			Compile(path, version,
+				"  System.IO.File.WriteAllText(System.IO.Path.Combine(folder, \"ran.txt\"), \"" + version + " \" + string.Join(\" \", args));\n" +
+				"  for (int i = 0; i < 600 && System.IO.Directory.Exists(folder); i++) System.Threading.Thread.Sleep(100);\n");
+		}
+
+		/// <summary>A client program of the given file version whose Main runs the given code, with its folder in folder.</summary>
+		public static void Compile(string path, string version, string main, string types = "", params string[] references)
+		{
 			string source =
-				"[assembly: System.Reflection.AssemblyFileVersion(\"" + version + "\")]\n" +
+				"[assembly: System.Reflection.AssemblyFileVersion(\"" + version + "\")]\n" + types +
 				"class Client { static void Main(string[] args) {\n" +
 				"  string folder = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location);\n" +
-				"  System.IO.File.WriteAllText(System.IO.Path.Combine(folder, \"ran.txt\"), \"" + version + " \" + string.Join(\" \", args));\n" +
-				"} }\n";
-			CompilerParameters parameters = new CompilerParameters { GenerateExecutable = true, OutputAssembly = path };
+				main + "} }\n";
+			CompilerParameters parameters = new CompilerParameters(references) { GenerateExecutable = true, OutputAssembly = path };
 			using (CSharpCodeProvider provider = new CSharpCodeProvider())
 			{
 				CompilerResults results = provider.CompileAssemblyFromSource(parameters, source);
 				if (results.Errors.HasErrors)
 					throw new InvalidOperationException(string.Join("\n", results.Errors.Cast<CompilerError>().Select(e => e.ToString())));
 			}
+		}
+
+		/// <summary>Starts a client under Mono, named by its full path or from its folder, and waits until it runs.</summary>
+		public static Process Start(string path, bool fromItsFolder)
+		{
+			ProcessStartInfo start = new ProcessStartInfo("mono", fromItsFolder ? Path.GetFileName(path) : "\"" + path + "\"") { UseShellExecute = false };
+			if (fromItsFolder)
+				start.WorkingDirectory = Path.GetDirectoryName(path);
+			Process client = Process.Start(start);
+			string ran = Path.Combine(Path.GetDirectoryName(path), "ran.txt");
+			UpdaterTests.WaitForFile(ran);
+			File.Delete(ran);
+			return client;
 		}
 	}
 }

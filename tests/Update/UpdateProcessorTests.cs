@@ -23,7 +23,7 @@ namespace Privifen.Tests.Update
 			start.UseShellExecute = false;
 			using (Process process = Process.Start(start))
 			{
-				Assert.True(process.WaitForExit(60000));
+				Assert.True(process.WaitForExit(120000));
 			}
 			return LocalEventLog.Entries().Except(before).ToArray();
 		}
@@ -62,11 +62,13 @@ namespace Privifen.Tests.Update
 			using (TempFolder folder = new TempFolder())
 			{
 				string[] args = Prepare(folder, folder.File("download2.vtmp"));
+				Process oldClient = ClientExe.Start(args[0], false);
 				string[] entries = Run(args);
+				Assert.True(oldClient.WaitForExit(10000));
 
 				string app = Path.GetDirectoryName(args[0]);
 				Assert.Equal("new data", File.ReadAllText(Path.Combine(app, "data.txt")));
-				Assert.StartsWith("2.0.0.0", UpdaterTests.WaitForFile(Path.Combine(app, "ran.txt")));
+				Assert.Equal("2.0.0.0 " + ExePath, UpdaterTests.WaitForFile(Path.Combine(app, "ran.txt")));
 				Assert.False(File.Exists(args[1]));
 				Assert.Empty(Directory.GetDirectories(app));
 				Assert.Contains(entries, entry => entry.Contains("Automatic software update successful."));

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -52,6 +53,20 @@ namespace Privifen.Tests.Update
 			Assert.False(updater.CheckForUpdates());
 			UpdateException e = Assert.Throws<UpdateException>(() => updater.InstallUpdates());
 			Assert.Same(UpdateError.UpdateNotNeeded, e.UpdateError);
+
+			// Inside a client of the server's version, an updater with no MainAppPath needs no update.
+			string library = typeof(Updater).Assembly.Location;
+			File.Copy(library, Path.Combine(folder.Path, Path.GetFileName(library)));
+			string checker = Path.Combine(folder.Path, "checker.exe");
+			ClientExe.Compile(checker, "1.0.0.0",
+				"  System.IO.File.WriteAllText(System.IO.Path.Combine(folder, \"checked.txt\"), Privifen.Library.Tools.Update.Updater.CreateUpdater(new Service()).CheckForUpdates().ToString());\n",
+				"class Service : Privifen.Library.Tools.Update.IUpdateServiceProxy, Privifen.Library.Tools.Update.IDownloadServiceProxy {\n" +
+				"  public string Url { get; set; }\n  public string GetCurrentVersion() { return \"1.0.0.0\"; }\n" +
+				"  public string[] GetUpdateFileList() { return new string[0]; }\n  public void DownloadUpdate(string request, string localFilePath) { }\n}\n",
+				library);
+			using (Process process = Process.Start(new ProcessStartInfo("mono", "\"" + checker + "\"") { UseShellExecute = false }))
+				Assert.True(process.WaitForExit(60000));
+			Assert.Equal("False", File.ReadAllText(Path.Combine(folder.Path, "checked.txt")));
 		}
 
 		[Fact]
@@ -86,14 +101,17 @@ namespace Privifen.Tests.Update
 		public void InstallUpdatesRunsTheEmbeddedUpdateProgram()
 		{
 			string[] before = LocalEventLog.Entries();
+			Process oldClient = ClientExe.Start(clientPath, true);
 
 			updater.InstallUpdates();
+			Assert.True(oldClient.WaitForExit(10000));
 
 			string folderOfClient = Path.GetDirectoryName(clientPath);
 			Assert.Equal("new data", File.ReadAllText(Path.Combine(folderOfClient, "data.txt")));
 			Assert.Equal("2.0.0.0", updater.GetLocalVersion());
 			string ran = WaitForFile(Path.Combine(folderOfClient, "ran.txt"));
-			Assert.StartsWith("2.0.0.0 ", ran);
+			// The new client is handed the update program's path.
+			Assert.Equal("2.0.0.0 " + Path.Combine(Path.GetTempPath(), "Privifen.UpdateProcessor.exe"), ran);
 			Assert.Contains(LocalEventLog.Entries().Except(before), entry => entry.Contains("Automatic software update successful."));
 		}
 

@@ -166,11 +166,11 @@ namespace Privifen.Library.Tools.Update {
 			StringBuilder builder = new StringBuilder();
 			builder.Append(" \"");
 			// Without an explicit path, the current process executable is the application to
-			// restart.
+			// restart: off Windows, the main module is the runtime, so the entry assembly.
 			if (MainAppPath != null && MainAppPath.Length > 0)
 				builder.Append(MainAppPath);
 			else
-				builder.Append(Process.GetCurrentProcess().MainModule.FileName);
+				builder.Append(Environment.OSVersion.Platform == PlatformID.Win32NT ? Process.GetCurrentProcess().MainModule.FileName : Assembly.GetEntryAssembly().Location);
 			builder.Append("\" ");
 			// Both paths are quoted so spaces survive; a path with a quote character would break
 			// the argument split.

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Reflection;
 using System.Web.Services.Protocols;
 using Privifen.Library.Security.WebService;
 
@@ -237,14 +238,15 @@ namespace Privifen.Library.Tools.Update
 			{
 				string mainAppFileName;
 
-				// If no path is set, the version of the running executable is used.
+				// If no path is set, the version of the running executable is used: off Windows, the
+				// main module is the runtime, and the running executable is the entry assembly.
 				if (MainAppPath != null && MainAppPath.Length > 0)
 				{
 					mainAppFileName = MainAppPath;
 				}
 				else
 				{
-					mainAppFileName = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName;
+					mainAppFileName = Environment.OSVersion.Platform == PlatformID.Win32NT ? Process.GetCurrentProcess().MainModule.FileName : Assembly.GetEntryAssembly().Location;
 				}
 
 				System.Diagnostics.FileVersionInfo fileVersionInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(mainAppFileName);

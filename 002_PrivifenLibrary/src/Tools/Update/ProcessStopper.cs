@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
@@ -14,6 +15,9 @@ namespace Privifen.Library.Tools.Update
 	{
 		[DllImport("kernel32.dll", EntryPoint = "GetLongPathName", CharSet = CharSet.Auto, SetLastError = true)]
 		private static extern uint GetLongPathName(string lpszShortPath, [Out] StringBuilder lpszLongPath, uint cchBuffer);
+
+		[DllImport("libc", SetLastError = true)]
+		private static extern int readlink(string path, byte[] buffer, int size);
 
 		private ProcessStopper() {}
 
@@ -55,7 +59,16 @@ namespace Privifen.Library.Tools.Update
 		private static string GetProcessFilePath(Process process)
 		{
 			try{
-				return process.MainModule.FileName;
+				string filePath = process.MainModule.FileName;
+				// Off Windows, the main module of a managed program is the runtime: the program is
+				// the first assembly named on its command line, taken from its working folder.
+				if(Environment.OSVersion.Platform == PlatformID.Win32NT || filePath != Process.GetCurrentProcess().MainModule.FileName)
+					return filePath;
+				string procFolder = "/proc/" + process.Id;
+				string program = File.ReadAllText(procFolder + "/cmdline").Split('\0').Skip(1).First(arg => !arg.StartsWith("-"));
+				byte[] workingFolder = new byte[4096];
+				int length = readlink(procFolder + "/cwd", workingFolder, workingFolder.Length);
+				return Path.Combine(Encoding.UTF8.GetString(workingFolder, 0, length), program);
 			}
 			catch{
 				return null;
@@ -102,6 +115,15 @@ namespace Privifen.Library.Tools.Update
 		/// </summary>
 		private static bool WaitForExit(Process process)
 		{
+			// Off Windows, Mono answers for a process that this one did not start that it is
+			// still running: it has exited once its id is gone.
+			if(Environment.OSVersion.Platform != PlatformID.Win32NT)
+			{
+				string procFolder = "/proc/" + process.Id;
+				for(int waited = 0; waited < 30000 && Directory.Exists(procFolder); waited += 100)
+					Thread.Sleep(100);
+				return !Directory.Exists(procFolder);
+			}
 			if(!process.HasExited)
 				if(process.WaitForExit(30000))
 					Thread.Sleep(5000);

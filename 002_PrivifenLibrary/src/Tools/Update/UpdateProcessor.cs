@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Xml.Serialization;
 using Privifen.Library.Security.WebService;
 using System.Runtime.CompilerServices;
@@ -329,15 +330,15 @@ namespace Privifen.Library.Tools.Update
 		}
 
 		/// <summary>
-		/// The updater's own executable path is passed as the only argument, then this waits until
+		/// The updater's own executable path (off Windows, where the main module is the runtime,
+		/// its entry assembly) is passed as the only argument, then this waits until
 		/// the new process is idle for input. Nothing starts if the file is missing.
 		/// </summary>
 		private void StartNewVersion(string newExeFilePath)
 		{
 			if(File.Exists(newExeFilePath))
 			{
-				Process oldProcess = Process.GetCurrentProcess();
-				ProcessStartInfo startInfo = new ProcessStartInfo(newExeFilePath, oldProcess.MainModule.FileName);
+				ProcessStartInfo startInfo = new ProcessStartInfo(newExeFilePath, Environment.OSVersion.Platform == PlatformID.Win32NT ? Process.GetCurrentProcess().MainModule.FileName : Assembly.GetEntryAssembly().Location);
 				Process newProcess = System.Diagnostics.Process.Start(startInfo);
 
 				newProcess.WaitForInputIdle();
