@@ -23,7 +23,7 @@ namespace Privifen.Tests.Update
 			start.UseShellExecute = false;
 			using (Process process = Process.Start(start))
 			{
-				Assert.True(process.WaitForExit(120000));
+				Assert.True(process.WaitForExit(60000));
 			}
 			return LocalEventLog.Entries().Except(before).ToArray();
 		}
