@@ -34,9 +34,12 @@ namespace Privifen.Library.Tools.Update
 			if(processes == null)
 				return failedCount;
 
+			// Off Windows, this process's main module is the runtime that managed programs run in.
+			string runtimePath = Process.GetCurrentProcess().MainModule.FileName;
+
 			foreach(Process process in processes)
 			{
-				string processFilePath = GetProcessFilePath(process);
+				string processFilePath = GetProcessFilePath(process, runtimePath);
 				// Processes whose main module cannot be read give a null path and are never
 				// matched.
 				if(PathsEqual(processFilePath, filePath) && !StopProcess(process))
@@ -56,13 +59,13 @@ namespace Privifen.Library.Tools.Update
 			}
 		}
 
-		private static string GetProcessFilePath(Process process)
+		private static string GetProcessFilePath(Process process, string runtimePath)
 		{
 			try{
 				string filePath = process.MainModule.FileName;
 				// Off Windows, the main module of a managed program is the runtime: the program is
 				// the first assembly named on its command line, taken from its working folder.
-				if(Environment.OSVersion.Platform == PlatformID.Win32NT || filePath != Process.GetCurrentProcess().MainModule.FileName)
+				if(Environment.OSVersion.Platform == PlatformID.Win32NT || filePath != runtimePath)
 					return filePath;
 				string procFolder = "/proc/" + process.Id;
 				string program = File.ReadAllText(procFolder + "/cmdline").Split('\0').Skip(1).First(arg => !arg.StartsWith("-"));
