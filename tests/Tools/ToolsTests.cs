@@ -160,16 +160,11 @@ namespace Privifen.Tests.Tools
 			string id = Guid.NewGuid().ToString();
 			SingleInstance first = new SingleInstance(id);
 			Assert.False(first.Exists);
-			Assert.True(SecondInstanceExists(id));
-			GC.Collect();
-			GC.WaitForPendingFinalizers();
 			first.Release();
-			Assert.False(new SingleInstance(id).Exists);
-		}
-
-		private static bool SecondInstanceExists(string id)
-		{
-			return new SingleInstance(id).Exists;
+			SingleInstance next = new SingleInstance(id);
+			Assert.False(next.Exists);
+			Assert.True(new SingleInstance(id).Exists);
+			next.Release();
 		}
 
 		public class Item { public string Name; }
