@@ -72,14 +72,17 @@ namespace Privifen.Tests.V7000
 				Assert.Equal(12u, updates[2].UpdatedEnd);
 				Assert.Equal("  7 ab  Smit", buffer.GetUpdatedData());
 				Assert.True(buffer.IsDirty("Guest"));
-				Assert.False(buffer.IsDirty("T.Stats.2.Name"));
+				// T.Stats.1.Pts starts where the updated range ends.
+				Assert.False(buffer.IsDirty("T.Stats.1.Pts"));
 
 				buffer.ClearUpdate();
 				Assert.Equal("", buffer.GetUpdatedData());
-				Assert.False(buffer.IsDirty("T.Stats.1.Pts"));
+				Assert.False(buffer.IsDirty("Home"));
 				buffer["T.Stats.1.Pts"] = "99";
-				Assert.Equal(14u, buffer.UpdatedEnd);
-				Assert.Equal("  7 ab  Smit99", buffer.GetUpdatedData());
+				Assert.Equal(new[] { 12u, 14u }, new[] { buffer.UpdatedStart, buffer.UpdatedEnd });
+				Assert.Equal("99", buffer.GetUpdatedData());
+				Assert.False(buffer.IsDirty("Home"));
+				Assert.False(buffer.IsDirty("T.Stats.2.Name"));
 			}
 		}
 	}

@@ -101,8 +101,8 @@ namespace Privifen.V7000.ITF
 		{
 			lock (myLock)
 			{
-				// Start and end both go back to zero, so the next update can only push the end
-				// outward; the start stays at zero because no uint offset is below it.
+				// Start and end both go back to zero: an empty range, which the next update
+				// replaces with its own.
 				UpdatedStart = 0;
 				UpdatedEnd = 0;
 			}
@@ -201,15 +201,16 @@ namespace Privifen.V7000.ITF
 					DataBuffer[(int) offset + i] = data[i];
 				}
 
-				// UpdatedStart only moves down, so after ClearUpdate it stays at zero and the
-				// dirty range always begins at the buffer start.
-				if ( offset < UpdatedStart )
+				// An empty range, as after ClearUpdate, takes this update's bounds; otherwise the
+				// range only grows.
+				bool empty = UpdatedEnd == UpdatedStart;
+				if ( empty || offset < UpdatedStart )
 				{
 					UpdatedStart = offset;
 				}
 
 				// always check the end, so just add the length
-				if ( ( offset + (uint)data.Length ) > UpdatedEnd )
+				if ( empty || ( offset + (uint)data.Length ) > UpdatedEnd )
 				{
 					UpdatedEnd = offset + (uint) data.Length;
 				}
@@ -347,21 +348,21 @@ namespace Privifen.V7000.ITF
 		{
 			lock ( myLock )
 			{
-				// the given data is "less" than the updated data
-				if ( offset + length < UpdatedStart )
+				// the given data is "less" than the updated data; both ends are exclusive
+				if ( offset + length <= UpdatedStart )
 				{
 					return false;
 				}
 
 				// the given data is "greater" than the updated data
-				if ( offset > UpdatedEnd )
+				if ( offset >= UpdatedEnd )
 				{
 					return false;
 				}
 			}
 
-			// With nothing updated since a clear, start and end are both zero, so any field at
-			// offset 0 still reports dirty.
+			// With nothing updated since a clear, start and end are both zero, so no field
+			// reports dirty.
 			return true;
 		}
 

@@ -160,9 +160,9 @@ namespace Privifen.V7000.ITF
 		{
 			itemName = Reader.ReadString(section, "Name");
 			itemLength = Reader.ReadInteger(section, "Length", 0);
-			// Load writes the fields directly, skipping the Justify and SampleText setters, so a
-			// file value such as "right" is kept as is and not reduced to "R".
-			itemJustify = Reader.ReadString(section, "Justify", V7K_ITF_Item.JustifyNone);
+			// Justify goes through its setter, so a file value such as "right" is reduced to "R";
+			// SampleText is written directly, skipping the 40-character cap.
+			Justify = Reader.ReadString(section, "Justify", V7K_ITF_Item.JustifyNone);
 			itemSampleText = Reader.ReadString(section, "Sample_Text");
 		}
 
@@ -293,9 +293,9 @@ namespace Privifen.V7000.ITF
 			}
 			catch (Exception ex)
 			{
-				// Any failure here is swallowed, leaving ItfItems either unchanged or partly
-				// filled.
-				ex.ToString();
+				// A failure here would leave ItfItems partly filled, so it is passed on to the
+				// caller.
+				throw;
 			}
 		}
 

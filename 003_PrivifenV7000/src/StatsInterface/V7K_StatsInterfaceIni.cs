@@ -232,14 +232,14 @@ namespace Privifen.V7000.StatsInterface
             {
                 string keyname = string.Format("Format{0}", i+1);
                 StringBuilder sb = new StringBuilder();
-                // Only formats with at least one field write their name. A format with no fields
-                // is written as an empty value.
+                // The name is written first, then each field after a tab. A format with no fields
+                // is written as its name alone.
+                sb.Append(Formats[i].Name);
                 if (Formats[i].Fields.Length > 0)
                 {
-                    sb.Append(Formats[i].Name);
-                    sb.Append("\t");
                     for (int j = 0; j < Formats[i].Fields.Length; j++)
                     {
+                        sb.Append("\t");
                         if (Formats[i].Fields[j].Optional)
                         {
                             // Optional fields are wrapped in parentheses, matching the marker that
@@ -250,8 +250,6 @@ namespace Privifen.V7000.StatsInterface
                         {
                             sb.Append(Formats[i].Fields[j].Name);
                         }
-                        // A tab is written after every field, including the last one.
-                        sb.Append("\t");
                     }
                 }
                 iniFile.Write(c_Formats, keyname, sb.ToString());
