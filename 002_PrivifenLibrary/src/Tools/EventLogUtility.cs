@@ -84,8 +84,8 @@ namespace Privifen.Library.Tools
 			StreamWriter writer = null;
 
 			try{
-				// FileShare.None makes a concurrent writer fail, and its entry is silently
-				// dropped.
+				// FileShare.None makes a concurrent writer fail, and WriteEntry then returns
+				// false.
 				fs = File.Open(LogFile, FileMode.Append, FileAccess.Write, FileShare.None);
 
 				writer = new StreamWriter(fs);
@@ -104,7 +104,6 @@ namespace Privifen.Library.Tools
 					logTrace, Thread.CurrentThread.GetHashCode().ToString(), DateTime.Now.ToString()
 					);
 			}
-			catch(Exception){} // just swallow it if logging to file fails
 			finally{
 				if(writer != null)
 					writer.Close();													

@@ -8,6 +8,8 @@ namespace Privifen.Library.Tools.Update
 	internal sealed class EntryPoint 
 	{
 		private static CommandLineArgs commandLineArgs;
+		// Held for the whole run, so its mutex is not collected while this updater works.
+		private static SingleInstance singleInstance;
 		#region Main()
 		[STAThread]
 		public static void Main(string[] args)
@@ -80,7 +82,7 @@ namespace Privifen.Library.Tools.Update
 			// Every copy of the updater uses this mutex name. Changing it would let copies with
 			// different names run together.
 			string uniqueId = "{5465E317-102B-4ffe-8C8B-63738D3CB4B3}";
-			SingleInstance singleInstance = new SingleInstance(uniqueId);
+			singleInstance = new SingleInstance(uniqueId);
 			return singleInstance.Exists;
 		}
 

@@ -35,7 +35,9 @@ namespace Privifen.Library.Tools.Update
 				return failedCount;
 
 			// Off Windows, this process's main module is the runtime that managed programs run in.
-			string runtimePath = Process.GetCurrentProcess().MainModule.FileName;
+			string runtimePath;
+			using(Process currentProcess = Process.GetCurrentProcess())
+				runtimePath = currentProcess.MainModule.FileName;
 
 			foreach(Process process in processes)
 			{
@@ -44,6 +46,7 @@ namespace Privifen.Library.Tools.Update
 				// matched.
 				if(PathsEqual(processFilePath, filePath) && !StopProcess(process))
 					failedCount++;
+				process.Dispose();
 			}
 
 			return failedCount;

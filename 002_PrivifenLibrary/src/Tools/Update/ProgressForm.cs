@@ -48,8 +48,11 @@ namespace Privifen.Library.Tools.Update
 		#region Event Handlers
 		private void UpdateProgress()
 		{
-			progressBar.Maximum = progressBarMaxValue;
-			progressBar.Value = progressBarCurrentValue;
+			lock(this)
+			{
+				progressBar.Maximum = progressBarMaxValue;
+				progressBar.Value = progressBarCurrentValue;
+			}
 		}
 
 		/// <summary>

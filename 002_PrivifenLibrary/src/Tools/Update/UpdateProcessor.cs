@@ -208,6 +208,7 @@ namespace Privifen.Library.Tools.Update
 			}
 
 			string tempDirectory = null;
+			bool restored = true;
 
 			try{
 				tempDirectory = CreateTempDirectory(oldVersionPath);
@@ -231,8 +232,8 @@ namespace Privifen.Library.Tools.Update
 				}
 			}
 			catch{
-				// Roll back to the old version
-				RollbackToOldVersion(tempDirectory, downloadResults);
+				// Roll back to the old version; backups that could not be restored are kept
+				restored = RollbackToOldVersion(tempDirectory, downloadResults);
 				return false;
 			}
 			finally{
@@ -243,13 +244,15 @@ namespace Privifen.Library.Tools.Update
 				}
 				catch{}
 
-				// Delete the temporary directory
-				try{
-					// Read-only backups would make the recursive delete fail.
-					MakeAllFilesWritable(tempDirectory);
-					Directory.Delete(tempDirectory, true);
+				// Delete the temporary directory, unless it still holds the only backups
+				if(restored){
+					try{
+						// Read-only backups would make the recursive delete fail.
+						MakeAllFilesWritable(tempDirectory);
+						Directory.Delete(tempDirectory, true);
+					}
+					catch{}
 				}
-				catch{}
 			}
 
 			return true;
@@ -294,10 +297,10 @@ namespace Privifen.Library.Tools.Update
 
 		/// <summary>
 		/// Moves every backed-up file back into the install folder, deleting whatever new file sits
-		/// there. A null tempDirectory does nothing. A failure part-way is logged and the remaining
-		/// backups stay in the temp folder.
+		/// there. A null tempDirectory does nothing. A failure part-way is logged, the remaining
+		/// backups stay in the temp folder and false is returned.
 		/// </summary>
-		private void RollbackToOldVersion(string tempDirectory, DownloadResults downloadResults)
+		private bool RollbackToOldVersion(string tempDirectory, DownloadResults downloadResults)
 		{
 			if(Directory.Exists(tempDirectory)){
 				try{
@@ -325,8 +328,10 @@ namespace Privifen.Library.Tools.Update
 				catch{
 					EventLogUtility.WriteEntry("Auto-Update failed completely.  The software could not be restored to a functional state.",
 						EventLogEntryType.Error);
+					return false;
 				}
 			}
+			return true;
 		}
 
 		/// <summary>
@@ -338,10 +343,9 @@ namespace Privifen.Library.Tools.Update
 		{
 			if(File.Exists(newExeFilePath))
 			{
-				ProcessStartInfo startInfo = new ProcessStartInfo(newExeFilePath, Environment.OSVersion.Platform == PlatformID.Win32NT ? Process.GetCurrentProcess().MainModule.FileName : Assembly.GetEntryAssembly().Location);
-				Process newProcess = System.Diagnostics.Process.Start(startInfo);
-
-				newProcess.WaitForInputIdle();
+				using(Process currentProcess = Process.GetCurrentProcess())
+				using(Process newProcess = System.Diagnostics.Process.Start(new ProcessStartInfo(newExeFilePath, Environment.OSVersion.Platform == PlatformID.Win32NT ? currentProcess.MainModule.FileName : Assembly.GetEntryAssembly().Location)))
+					newProcess.WaitForInputIdle();
 			}
 		}
 		#endregion
