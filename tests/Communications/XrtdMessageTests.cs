@@ -58,6 +58,16 @@ namespace Privifen.Tests.Communications
 			new XrtdWriter(stream, Encoding.ASCII).WriteRequest(request);
 			request = new XrtdReader(new MemoryStream(stream.ToArray()), Encoding.ASCII).ReadRequest();
 			Assert.Equal("42 points", Encoding.ASCII.GetString(((MemoryStream)request.Body).ToArray()));
+
+			// Headers longer than the reader's buffer, with a two-byte character, then a second
+			// message, then the end of the stream.
+			XrtdReader reader = new XrtdReader(new MemoryStream(Encoding.UTF8.GetBytes(
+				"SET /a\r\nName: h\u00e9me\r\nNote: " + new string('x', 2000) + "\r\nContent-Length: 5\r\n\r\nfirstSET /b\r\nContent-Length: 6\r\n\r\nsecond")), Encoding.UTF8);
+			Assert.Equal("first", Encoding.UTF8.GetString(((MemoryStream)reader.ReadRequest().Body).ToArray()));
+			request = reader.ReadRequest();
+			Assert.Equal("/b", request.Url);
+			Assert.Equal("second", Encoding.UTF8.GetString(((MemoryStream)request.Body).ToArray()));
+			Assert.Null(reader.ReadRequest());
 		}
 
 		[Fact]

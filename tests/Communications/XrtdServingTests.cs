@@ -91,7 +91,10 @@ namespace Privifen.Tests.Communications
 			engine.Start();
 			using (UdpClient client = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
 			{
-				byte[] datagram = Encoding.ASCII.GetBytes("PING /u\r\nUser-Agent: test\r\nName: datagram\r\n\r\n");
+				// A datagram that the adapter can't read is dropped, and the next is served.
+				byte[] datagram = Encoding.ASCII.GetBytes("PING /u\r\nUser-Agent: test\r\nContent-Length: many\r\n\r\n");
+				client.Send(datagram, datagram.Length, new IPEndPoint(IPAddress.Loopback, port));
+				datagram = Encoding.ASCII.GetBytes("PING /u\r\nUser-Agent: test\r\nName: datagram\r\n\r\n");
 				client.Send(datagram, datagram.Length, new IPEndPoint(IPAddress.Loopback, port));
 				XrtdRequest request = agent.Wait();
 				Assert.Equal("datagram", request.Headers["Name"]);

@@ -42,6 +42,12 @@ namespace Privifen.Tests.Data
 
 				DataSet filtered = new DataCommand(KnownProvider.XmlFile, file, "Name = 'Away'").ExecuteQuery();
 				Assert.Equal(new[] { "30" }, Column(filtered, "Points"));
+
+				// A quote stays inside its literal, and @team does not take the start of @teamPeriod.
+				DataCommand quoted = new DataCommand(KnownProvider.XmlFile, folder.File("quoted.xml", Scores.Replace("Away", "O'Neil")), "SELECT Points FROM Team WHERE Name = @team OR Period = @teamPeriod");
+				quoted.AddParameter("team", "O'Neil");
+				quoted.AddParameter("teamPeriod", 9);
+				Assert.Equal(new[] { "30" }, Column(quoted.ExecuteQuery(), "Points"));
 			}
 		}
 

@@ -116,7 +116,7 @@ namespace Privifen.Library.Data
 			FileStream stream=null;
 			try
 			{
-				stream=File.Open(path, FileMode.Open);
+				stream=File.Open(path, FileMode.Open, FileAccess.Read);
 				DataSource ds=(DataSource)Serializer.Deserialize(stream);
 				ds.name=Path.GetFileNameWithoutExtension(name);
 				return ds;

@@ -60,6 +60,9 @@ namespace Privifen.Library.Communications.Pipe
 		public static extern bool GetOverlappedResult(IntPtr handle, ref System.Threading.NativeOverlapped overlapped, ref uint numberOfBytesTransferred, bool wait);
 
 		[DllImport("kernel32.dll", SetLastError=true)]
+		public static extern bool CancelIo(IntPtr handle);
+
+		[DllImport("kernel32.dll", SetLastError=true)]
 		public static extern bool CloseHandle(IntPtr handle);
 
 		[DllImport("kernel32.dll")]

@@ -83,10 +83,12 @@ namespace Privifen.Library.Communications.Pipe {
 					// then marks its completion.
 					success = NativePipe.WriteFile(middle, bytesToSend, (uint)bytesToSend.Length, out bytesWritten, ref ol);
 					if (!success) {
-						// The wait is bounded by timeout; on expiry null is returned while the
-						// operation may still be outstanding, and the handle is closed in the
-						// finally.
+						// The wait is bounded by timeout; on expiry the operation is cancelled and
+						// waited for, so the kernel lets go of the buffer and the overlapped
+						// structure before null is returned.
 						if (!completeEvent.WaitOne(timeout, false)) {
+							NativePipe.CancelIo(middle);
+							NativePipe.GetOverlappedResult(middle, ref ol, ref bytesWritten, true);
 							return null;
 						}
 						// Waiting here is immediate in practice because the event already fired;
@@ -114,6 +116,8 @@ namespace Privifen.Library.Communications.Pipe {
 					success = NativePipe.ReadFile(middle, readBuffer, (uint)readBuffer.Length, out bytesRead, ref ol);
 					if (!success) {
 						if (!completeEvent.WaitOne(timeout, false)) {
+							NativePipe.CancelIo(middle);
+							NativePipe.GetOverlappedResult(middle, ref ol, ref bytesRead, true);
 							return null;
 						}
 						success = NativePipe.GetOverlappedResult(middle, ref ol, ref bytesRead, true);

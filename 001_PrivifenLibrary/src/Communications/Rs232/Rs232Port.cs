@@ -168,6 +168,9 @@ namespace Privifen.Library.Communications.Rs232
         {
             NativeRs232.DCB dcbSerialParams = new NativeRs232.DCB();
 
+            // A handle left open by an earlier Open is closed first, so it is never overwritten.
+            Close();
+
             try
             {
                 // open port and get handle

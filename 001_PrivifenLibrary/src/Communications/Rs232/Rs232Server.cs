@@ -229,7 +229,8 @@ namespace Privifen.Library.Communications.Rs232
 				}
 				try
 				{
-					bool result = NativeRs232.ReadFile(portHandle, bytes, ReadBufferSize, out completionCount, System.IntPtr.Zero);
+					// The array's own length, since ReadBufferSize may have grown since it was made.
+					bool result = NativeRs232.ReadFile(portHandle, bytes, bytes.Length, out completionCount, System.IntPtr.Zero);
 
 					if (!result)
 					{

@@ -98,15 +98,13 @@ namespace Privifen.Library.Communications.Xrtd
 				StreamReader sr = textReader as StreamReader;
 				if (sr != null)
 				{
-					int size = 1;
-					if (encoding is UnicodeEncoding)
-						size = 2;
-
-					// Get the charPos field by reflection so we can reset it (Mono names it _charPos).
-					FieldInfo f = sr.GetType().GetField("charPos", BindingFlags.Instance | BindingFlags.NonPublic)
-						?? sr.GetType().GetField("_charPos", BindingFlags.Instance | BindingFlags.NonPublic);
-					int charPos = (int)f.GetValue(sr);
-					sr.BaseStream.Position = charPos * size;
+					// Get the reader's buffer fields by reflection (Mono names them with a leading _).
+					// Its buffer holds the last byteLen bytes read from the stream, and the body starts
+					// after the bytes of the characters already read from that buffer.
+					object Field(string name) => (sr.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic)
+						?? sr.GetType().GetField("_" + name, BindingFlags.Instance | BindingFlags.NonPublic)).GetValue(sr);
+					int charPos = (int)Field("charPos");
+					sr.BaseStream.Position += encoding.GetByteCount((char[])Field("charBuffer"), 0, charPos) - (int)Field("byteLen");
 
 					byte[] buffer = new byte[Math.Min(length, 4096)];
 					MemoryStream body = new MemoryStream();
@@ -118,6 +116,8 @@ namespace Privifen.Library.Communications.Xrtd
 						remaining -= read;
 					}
 					body.Position = 0;
+					// The next message is read from the stream's position after the body.
+					sr.DiscardBufferedData();
 
 					message.Body = body;
 				}
@@ -146,8 +146,8 @@ namespace Privifen.Library.Communications.Xrtd
 		public XrtdRequest ReadRequest(bool readBody)
 		{
 			XrtdRequest request = new XrtdRequest();
-			ReadMessage(request, readBody);
-			return request;
+			// Null at the end of the stream.
+			return (XrtdRequest)ReadMessage(request, readBody);
 		}
 
 		public XrtdResponse ReadResponse()
@@ -158,8 +158,8 @@ namespace Privifen.Library.Communications.Xrtd
 		public XrtdResponse ReadResponse(bool readBody)
 		{
 			XrtdResponse response = new XrtdResponse();
-			ReadMessage(response, readBody);
-			return response;
+			// Null at the end of the stream.
+			return (XrtdResponse)ReadMessage(response, readBody);
 		}
 	}
 }

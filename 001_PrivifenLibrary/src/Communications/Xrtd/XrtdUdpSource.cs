@@ -131,7 +131,7 @@ namespace Privifen.Library.Communications.Xrtd
 		
 		/// <summary>
 		/// Runs until Receive throws, for example when Dispose closes the client; the outer catch
-		/// then ends the thread.
+		/// then ends the thread. A datagram whose handling throws is dropped.
 		/// </summary>
 		public void DoListenInner()
 		{			
@@ -144,35 +144,45 @@ namespace Privifen.Library.Communications.Xrtd
 				{
 					// Wait for data.
 					data = client.Receive(ref endPoint);
-					packetCount++;
-					NotifyReceiveBytes(data, data.Length);
-					// Process the data.
-					XrtdMessageCollection messages = adapter.ProcessData(data, data.Length);
-					// Do anything with the received requests?
-					if (messages != null)
+					try
 					{
-						foreach (XrtdRequest request in messages)
+						packetCount++;
+						NotifyReceiveBytes(data, data.Length);
+						// Process the data.
+						XrtdMessageCollection messages = adapter.ProcessData(data, data.Length);
+						// Do anything with the received requests?
+						if (messages != null)
 						{
-							request.From = "udp://" + endPoint.ToString();
-							request.SetRemoteIpEndPoint(endPoint);
-							request.LocalHost = "udp://" + client.LocalEndPoint.ToString();
-							// Combines the sender's address with this source's local port.
-							request.AsyncRemoteHost = "udp://" +
-								endPoint.Address + ":" + client.LocalEndPoint.Port;
-
-							XrtdResponse response = DispatchRequest(request);
-							if (response != null)
+							foreach (XrtdRequest request in messages)
 							{
-								MemoryStream reply = new MemoryStream();
-								response.WriteTo(reply);
-								byte[] x = reply.ToArray();
-								// The whole reply, its headers as ASCII and then its body, goes
-								// back to the exact endpoint the request came from.
-								client.Send(x, x.Length, endPoint);
-								response.Dispose();
-								response = null;
+								request.From = "udp://" + endPoint.ToString();
+								request.SetRemoteIpEndPoint(endPoint);
+								request.LocalHost = "udp://" + client.LocalEndPoint.ToString();
+								// Combines the sender's address with this source's local port.
+								request.AsyncRemoteHost = "udp://" +
+									endPoint.Address + ":" + client.LocalEndPoint.Port;
+
+								XrtdResponse response = DispatchRequest(request);
+								if (response != null)
+								{
+									MemoryStream reply = new MemoryStream();
+									response.WriteTo(reply);
+									byte[] x = reply.ToArray();
+									// The whole reply, its headers as ASCII and then its body, goes
+									// back to the exact endpoint the request came from.
+									client.Send(x, x.Length, endPoint);
+									response.Dispose();
+									response = null;
+								}
 							}
 						}
+					}
+					catch (System.Exception exc)
+					{
+						// One datagram that can't be handled is dropped, with whatever the adapter
+						// held, and the loop goes on to the next.
+						Console.WriteLine(exc.Message);
+						adapter = CreateAdapter();
 					}
 				}
 			}

@@ -93,7 +93,7 @@ namespace Privifen.Library.Communications.Xrtd
 				Marshal.Copy(cds.lpData, buffer, 0, cds.cbData);
                 XrtdRequest request = adapter.ProcessMessage(buffer);
                 XrtdResponse response = parentSource.DispatchRequest(request);
-                request.Dispose();
+                if (request != null) request.Dispose();
                 request = null;
 
                 if (response != null)

@@ -4,6 +4,7 @@ namespace Privifen.Library.Data.Clients
   using System.Collections;
   using System.Data;
   using System.Globalization;
+  using System.Linq;
   using System.Text;
   using System.Xml;
 
@@ -154,7 +155,8 @@ namespace Privifen.Library.Data.Clients
         StringBuilder commandWithParamterValues = new StringBuilder(originalCommand);
         string paramName;
 
-        foreach (Parameter p in this.command.Parameters)
+        // Longer names go first, so @idx is replaced before @id could take its start.
+        foreach (Parameter p in this.command.Parameters.Cast<Parameter>().OrderByDescending(parameter => parameter.ParameterName.TrimStart('@').Length))
         {
           // A name given with or without a leading @ matches @name in the text.
           if (p.ParameterName[0] != '@')
@@ -165,7 +167,8 @@ namespace Privifen.Library.Data.Clients
           {
             paramName = p.ParameterName;
           }
-          commandWithParamterValues.Replace(paramName, "'" + p.ToQueryValue().ToString() + "'");
+          // A quote inside the value is doubled, as a row filter literal escapes it.
+          commandWithParamterValues.Replace(paramName, "'" + p.ToQueryValue().ToString().Replace("'", "''") + "'");
         }
 
         originalCommand = commandWithParamterValues.ToString();

@@ -296,9 +296,10 @@ namespace Privifen.Library.Security.WebService
 			}
 			catch (SqlException ex)
 			{
-				// A SqlException is only traced. The method returns normally whether or not the
-				// rows were removed.
+				// A SqlException is traced and passed on, so the caller learns that the rows may
+				// not have been removed.
 				System.Diagnostics.Trace.WriteLine(ex.ToString());
+				throw;
 			}
 		}
 
