@@ -159,6 +159,27 @@ namespace Privifen.Tests.Communications
 		}
 
 		[Fact]
+		public void StandardAdapterReadsRequestsAcrossChunks()
+		{
+			IProtocolAdapter adapter = XrtdSource.Create("tcp://127.0.0.1:1/").CreateAdapter();
+			Func<string, string[]> chunk = text =>
+			{
+				byte[] bytes = Encoding.ASCII.GetBytes(text);
+				XrtdMessageCollection requests = adapter.ProcessData(bytes, bytes.Length);
+				return requests == null ? new string[0] : requests.Cast<XrtdRequest>()
+					.Select(r => r.Url + (r.Body == null ? "" : "=" + Encoding.ASCII.GetString(((MemoryStream)r.Body).ToArray()))).ToArray();
+			};
+
+			// A CR LF split between two chunks before the blank line.
+			Assert.Empty(chunk("SET /a\r\nContent-Length: 2\r"));
+			Assert.Empty(chunk("\n\r\n"));
+			// The end of a body and a whole request in one chunk.
+			Assert.Equal(new[] { "/a=ab", "/b" }, chunk("abGET /b\r\n\r\n"));
+			// A short body and the next request after it, in the chunk of its headers.
+			Assert.Equal(new[] { "/c=x", "/d" }, chunk("SET /c\r\nContent-Length: 1\r\n\r\nxGET /d\r\n\r\n"));
+		}
+
+		[Fact]
 		public void EscapeToolEscapesAndUnescapes()
 		{
 			Assert.Equal("a%20b%3Cc%3E", EscapeTool.EscapeString("a b<c>"));

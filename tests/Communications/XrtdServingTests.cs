@@ -55,6 +55,10 @@ namespace Privifen.Tests.Communications
 
 				reply = Net.Send(client, "UNKNOWN /\r\nUser-Agent: test\r\n\r\n", "\r\n\r\n");
 				Assert.StartsWith("RESPONSE 400 Bad Request\r\n", reply);
+
+				// Once this side has closed its half, the session closes the connection.
+				client.Client.Shutdown(SocketShutdown.Send);
+				Assert.Equal(0, client.GetStream().Read(new byte[1], 0, 1));
 			}
 		}
 

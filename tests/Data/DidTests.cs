@@ -66,6 +66,7 @@ namespace Privifen.Tests.Data
 				Assert.Equal("Team scores", query.description);
 				DataInterfaceDefinition.ResultRow points = loaded.Result.Single(r => r.name == "Points");
 				Assert.Equal("Points scored", points.description);
+				Assert.True(points.show);
 				Assert.Equal(4u, points.offset);
 				Assert.Equal(3u, points.length);
 				Assert.Equal(new[] { "Parameter1", "Period" }, loaded.Parameter.Select(p => p.name));

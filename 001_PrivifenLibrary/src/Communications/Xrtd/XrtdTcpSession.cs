@@ -135,6 +135,11 @@ namespace Privifen.Library.Communications.Xrtd
 					}
 				}
 			}
+
+			// The peer has closed the connection: this side closes it too and leaves the source's
+			// table.
+			Dispose();
+			source.RemoveSession(this);
 		}
 
 		private void OnCaptureRequest(XrtdRequest request)
@@ -148,8 +153,14 @@ namespace Privifen.Library.Communications.Xrtd
 			XrtdResponse response = source.DispatchRequest(request);
 			if (response != null)
 			{
-				SendResponse(netStream, response);
-				response.Dispose();
+				try
+				{
+					SendResponse(netStream, response);
+				}
+				finally
+				{
+					response.Dispose();
+				}
 				response = null;
 			}
 		}

@@ -63,21 +63,33 @@ namespace Privifen.Library.Communications.Xrtd
 		/// </summary>
 		public void Dispose()
 		{
-			System.Collections.IDictionaryEnumerator einum = clients.GetEnumerator();
-			Console.WriteLine();
-			Console.WriteLine("\t-KEY-\t\t\t\t-VALUE-");
-
-			while (einum.MoveNext())
+			// The table is locked, so the accept thread can't add a session while it is walked.
+			lock (clients.SyncRoot)
 			{
-				Console.WriteLine("\t{0}\t\t\t\t{1}", einum.Key, einum.Value);
+				System.Collections.IDictionaryEnumerator einum = clients.GetEnumerator();
 				Console.WriteLine();
+				Console.WriteLine("\t-KEY-\t\t\t\t-VALUE-");
 
-				if (einum.Value is IDisposable)
-					((IDisposable) einum.Value).Dispose();
+				while (einum.MoveNext())
+				{
+					Console.WriteLine("\t{0}\t\t\t\t{1}", einum.Key, einum.Value);
+					Console.WriteLine();
+
+					if (einum.Value is IDisposable)
+						((IDisposable) einum.Value).Dispose();
+				}
 			}
 
 			if (server != null)
 				server.Stop();
+		}
+		/// <summary>
+		/// Forgets a session whose peer has closed its connection.
+		/// </summary>
+		internal void RemoveSession(XrtdTcpSession session)
+		{
+			lock (clients.SyncRoot)
+				clients.Remove(session.ID);
 		}
 		#endregion
 
@@ -110,7 +122,8 @@ namespace Privifen.Library.Communications.Xrtd
 					Console.WriteLine("{0} - Connected!", Transport);
 
 					// Sessions are keyed by their ID so Dispose can reach each one.
-					clients.Add(session.ID, session);
+					lock (clients.SyncRoot)
+						clients.Add(session.ID, session);
 				}
 			}
 			catch (SocketException exc)

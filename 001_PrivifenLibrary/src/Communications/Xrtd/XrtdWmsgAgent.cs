@@ -26,7 +26,7 @@ namespace Privifen.Library.Communications.Xrtd
                 request.WriteTo(stream, Encoding.Unicode);
                 byte[] data = StreamTools.GetBytes(stream);
 
-                dataStruct.dwData = 1;
+                dataStruct.dwData = new IntPtr(1);
                 dataStruct.lpData = Marshal.AllocCoTaskMem(data.Length);
                 Marshal.Copy(data, 0, dataStruct.lpData, data.Length);
                 dataStruct.cbData = data.Length;

@@ -127,7 +127,8 @@ namespace Privifen.Library.Communications.Xrtd
 		[StructLayout(LayoutKind.Sequential)]
 		public class COPYDATASTRUCT
 		{
-			public int dwData;
+			// ULONG_PTR: pointer-sized, so the fields after it sit where a 64-bit process expects them.
+			public IntPtr dwData;
 			public int cbData;
 			public IntPtr lpData;
 		}

@@ -730,38 +730,40 @@ namespace Privifen.Library.Data.Did
         /// <param name="path"></param>
         public void SaveAsDid1( string path )
         {
-            XmlTextWriter writer =  new XmlTextWriter( path, System.Text.Encoding.Default );
-            writer.Formatting = Formatting.Indented;
-
-            writer.WriteStartElement( Path.GetFileNameWithoutExtension( path ), "http://tempuri.org/DidTables.xsd" );
-
-            // data source table
-            foreach( DataInterfaceDefinition.DataSourceRow row in this.DataSource.Rows )
+            using( XmlTextWriter writer =  new XmlTextWriter( path, System.Text.Encoding.Default ) )
             {
-                WriteDataSourceForDid1( writer, row, path );
-            }
+                writer.Formatting = Formatting.Indented;
 
-            // query params table
-            foreach( DataInterfaceDefinition.ParameterRow row in this.Parameter.Rows )
-            {
-                WriteQueryParamsForDid1( writer, row );
-            }
+                writer.WriteStartElement( Path.GetFileNameWithoutExtension( path ), "http://tempuri.org/DidTables.xsd" );
 
-            // query results
-            foreach( DataInterfaceDefinition.ResultRow row in this.Result.Rows )
-            {
-                WriteQueryResultsForDid1( writer, row );
-            }
+                // data source table
+                foreach( DataInterfaceDefinition.DataSourceRow row in this.DataSource.Rows )
+                {
+                    WriteDataSourceForDid1( writer, row, path );
+                }
 
-            // queries table
-            foreach( DataInterfaceDefinition.QueryRow row in this.Query.Rows )
-            {
-                WriteQueriesForDid1( writer, row );
-            }
+                // query params table
+                foreach( DataInterfaceDefinition.ParameterRow row in this.Parameter.Rows )
+                {
+                    WriteQueryParamsForDid1( writer, row );
+                }
 
-            writer.WriteEndElement();
-            writer.Flush();
-            writer.Close();
+                // query results
+                foreach( DataInterfaceDefinition.ResultRow row in this.Result.Rows )
+                {
+                    WriteQueryResultsForDid1( writer, row );
+                }
+
+                // queries table
+                foreach( DataInterfaceDefinition.QueryRow row in this.Query.Rows )
+                {
+                    WriteQueriesForDid1( writer, row );
+                }
+
+                writer.WriteEndElement();
+                writer.Flush();
+                writer.Close();
+            }
         }
 
         #endregion public utility methods
@@ -839,6 +841,10 @@ namespace Privifen.Library.Data.Did
 
             writer.WriteStartElement( DataInterfaceDefinition.LengthSection );
             writer.WriteString( row.length.ToString() );
+            writer.WriteEndElement();
+
+            writer.WriteStartElement( DataInterfaceDefinition.ShowSection );
+            writer.WriteString( row.show.ToString().ToLower() );
             writer.WriteEndElement();
 
             writer.WriteEndElement();

@@ -43,17 +43,39 @@ namespace Privifen.Library.Communications.Xrtd.Adapters
             // until the next call.
             requests.Clear();
 
+            // In body mode only the bytes that the body still lacks go to it, and contentLen counts
+            // down to 0; the rest of the chunk is read as the next request below.
+            int bodyBytes = 0;
+            if (contentLen > 0)
+            {
+                bodyBytes = (int)Math.Min(contentLen, bytes);
+                if (request != null && request.Body != null)
+                {
+                    request.Body.Write(data, 0, bodyBytes);
+                    contentLen -= bodyBytes;
+                }
+
+                if (contentLen <= 0)
+                {
+                    request.Body.Seek(0, SeekOrigin.Begin);
+                    FinishRequest();
+                }
+            }
+
             if (contentLen <= 0)
             {
                 // Line based protocol -- Either Unix or MS-DOS
                 // If the correct line terminator is not found, the request will not be processed
-                int lastPacket = 0, lastStop = 0;
-                for (int i = 0; i < bytes; i++)
+                int lastPacket = bodyBytes, lastStop = bodyBytes;
+                for (int i = bodyBytes; i < bytes; i++)
                 {
                     // lineLen is reset to -1 after each terminator and counts the '\r' itself, so
                     // it is 0 only for an empty line, which ends the header. For "GET\r\n\r\n" the
                     // first '\r' gives 3 and the second gives 0. A '\n' without a preceding '\r'
-                    // does not end a line.
+                    // does not end a line, and one right after a terminator is the second half
+                    // of a CR LF split between two chunks, so it is not counted.
+                    if (lineLen < 0 && data[i] == '\n')
+                        continue;
                     ++lineLen;
                     if (data[i] == '\r')
                     {
@@ -84,14 +106,16 @@ namespace Privifen.Library.Communications.Xrtd.Adapters
                                 else
                                 {
                                     request.Body = new MemoryStream();
-                                    // Bytes after the blank line in this chunk go into the body.
-                                    // Setting i to bytes ends the scan of this chunk.
-                                    if (bytes - lastStop > 0)
+                                    // Bytes after the blank line in this chunk go into the body, up
+                                    // to its length; the scan goes on after them.
+                                    int taken = (int)Math.Min(contentLen, bytes - lastStop);
+                                    if (taken > 0)
                                     {
-                                        contentLen -= (bytes - lastStop);
-                                        request.Body.Write(data, lastStop, bytes - lastStop);
-                                        i = bytes;
-                                        lastStop = bytes;
+                                        contentLen -= taken;
+                                        request.Body.Write(data, lastStop, taken);
+                                        lastStop += taken;
+                                        lastPacket = lastStop;
+                                        i = lastStop - 1;
                                     }
 
                                     if (contentLen <= 0)
@@ -113,22 +137,6 @@ namespace Privifen.Library.Communications.Xrtd.Adapters
                 if (bytes - lastStop > 0)
                 {
                     streamRequest.Write(data, lastStop, bytes - lastStop);
-                }
-            }
-            else
-            {
-                // In body mode the whole chunk goes to the body, and contentLen counts down to 0
-                // or below.
-                if (request != null && request.Body != null)
-                {
-                    request.Body.Write(data, 0, bytes);
-                    contentLen -= bytes;
-                }
-
-                if (contentLen <= 0)
-                {
-                    request.Body.Seek(0, SeekOrigin.Begin);
-                    FinishRequest();
                 }
             }
 
