@@ -324,7 +324,8 @@ namespace Privifen.Library.Data
                 // unlike the built-in clients, which take the command. A type that does not derive
                 // from ClientBase makes the cast throw.
                 default:
-                    this.client = (ClientBase) Activator.CreateInstance(Type.GetType(this.source.Provider));
+                    Type clientType = Type.GetType(this.source.Provider);
+                    this.client = clientType == null ? null : (ClientBase) Activator.CreateInstance(clientType);
                     if (this.client == null)
                     {
                         throw new InvalidOperationException("Unknown provider. Data client could not be created.");
@@ -451,7 +452,7 @@ namespace Privifen.Library.Data
         {
             // Equality compares the ToString text with case. Dynamic, Attributes and queryId are
             // not in that text, so commands that differ only in those are equal.
-            if (String.Compare(this.ToString(), compare.ToString(), false, System.Globalization.CultureInfo.InvariantCulture) == 0)
+            if (compare != null && String.Compare(this.ToString(), compare.ToString(), false, System.Globalization.CultureInfo.InvariantCulture) == 0)
             {
                 return true;
             }

@@ -72,9 +72,11 @@ namespace Privifen.Library.Data
 		private string ArrayToQueryValue(Array parameterList)
 		{
 			StringBuilder retVal = new StringBuilder();
+			int count = 0;
 			foreach (object each in parameterList)
 			{
-				if (retVal.Length > 0)
+				// Counted by item, not by text, so an empty leading item keeps its separator.
+				if (count++ > 0)
 				{
 					retVal.Append(ArraySeparator);
 				}

@@ -123,12 +123,10 @@ namespace Privifen.Library.Tools
 						return;
                     }
                 }
-                else
-                {
-                    thread = null;              // the thread exited gracefully, so destroy the thread object.
-                    exitEvent.Close();          // close the execution event handle
-                    queueEvent.Close();         // close the queue event handle
-                }
+
+                thread = null;              // the thread exited, so destroy the thread object.
+                exitEvent.Close();          // close the execution event handle
+                queueEvent.Close();         // close the queue event handle
             }
         }
         
@@ -151,8 +149,8 @@ namespace Privifen.Library.Tools
         /// <param name="executionContext"></param>
         public void Queue(object executionContext)
         {
-            // This only checks that Start has run at least once since construction.
-            if (queueEvent == null) // this won't work b/c the thread doesn't exist yet
+            // Before Start and after Stop there is no thread, and the queue event is closed.
+            if (!IsStarted) // this won't work b/c the thread doesn't exist
                 throw new System.InvalidOperationException("QueuedExecutionThread - Cannot queue before thread started");
 
             lock (queue.SyncRoot)

@@ -45,18 +45,20 @@ namespace Privifen.Library.Tools
       // Constructing a DirectoryEntry does not contact IIS; it binds on first property read, which
       // is why reading Name below is the real existence test.
       string path = iisRootPath + "/" + virtualFolderName;
-      DirectoryEntry de = new DirectoryEntry(path);
-      try
+      using (DirectoryEntry de = new DirectoryEntry(path))
       {
-        // this line throws if folder doesn't exist
-        string name = de.Name;
-        return true;
-      }
-      catch
-      {
-        // Any failure here, such as access denied or IIS not running, reports the folder as
-        // absent.
-        return false;
+        try
+        {
+          // this line throws if folder doesn't exist
+          string name = de.Name;
+          return true;
+        }
+        catch
+        {
+          // Any failure here, such as access denied or IIS not running, reports the folder as
+          // absent.
+          return false;
+        }
       }
     }
 
@@ -85,14 +87,15 @@ namespace Privifen.Library.Tools
         throw new FileNotFoundException("File not found.", filePath);
       }
 
-      // Folders are tried in the order IIS lists them and the first whose physical path is a
-      // case-sensitive prefix of filePath wins.
+      // Folders are tried in the order IIS lists them and the first whose physical folder holds
+      // filePath, compared without case as Windows paths are, wins. A folder whose physical path
+      // can't be read holds nothing.
       StringCollection folders = VirtualFolder.GetAllVirtualFolders();
 
       foreach (string folder in folders)
       {
         string phyPath = GetPhysicalPath(folder);
-        if (filePath.StartsWith(phyPath))
+        if (phyPath.Length > 0 && filePath.StartsWith(phyPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
         {
           virtualFolder = folder;
           return true;
@@ -244,44 +247,46 @@ namespace Privifen.Library.Tools
     public static void AddApplicationMapping(string virtualFolderName, string extension, string verbs, int frameworkVersion)
     {
       string path = iisRootPath + "/" + virtualFolderName;
-      DirectoryEntry entry = new DirectoryEntry(path);
-      if (entry == null)
+      using (DirectoryEntry entry = new DirectoryEntry(path))
       {
-        throw new InvalidOperationException("IIS virtual folder must exist to set application mapping");
+        if (entry == null)
+        {
+          throw new InvalidOperationException("IIS virtual folder must exist to set application mapping");
+        }
+
+        PropertyValueCollection pvc = entry.Properties["ScriptMaps"];
+        if (pvc == null)
+        {
+          throw new InvalidOperationException("IIS Script map not found");
+        }
+
+        const char separator = ',';
+
+        // A script map entry is extension, DLL path, flags and verbs joined by commas, e.g.
+        // ".xyz,C:\...\aspnet_isapi.dll,1,GET,POST".
+        StringBuilder sb = new StringBuilder(extension);
+        sb.Append(separator);
+        sb.Append(VirtualFolder.GetAspNetIsapiDllPath(frameworkVersion));
+        sb.Append(separator);
+        sb.Append("1"); // flag to indicate whether script engine is checked
+        sb.Append(separator);
+        sb.Append(verbs);
+
+        // An existing mapping for the same extension is replaced in place, so repeated calls do not
+        // add duplicates.
+        int mapIndex = VirtualFolder.IndexOfMapEntry(pvc, extension);
+        if (mapIndex >= 0)
+        {
+          pvc[mapIndex] = sb.ToString();
+        }
+        else
+        {
+          pvc.Add(sb.ToString());
+        }
+
+        // Nothing is written to IIS until this commit.
+        entry.CommitChanges();
       }
-
-      PropertyValueCollection pvc = entry.Properties["ScriptMaps"];
-      if (pvc == null)
-      {
-        throw new InvalidOperationException("IIS Script map not found");
-      }
-
-      const char separator = ',';
-
-      // A script map entry is extension, DLL path, flags and verbs joined by commas, e.g.
-      // ".xyz,C:\...\aspnet_isapi.dll,1,GET,POST".
-      StringBuilder sb = new StringBuilder(extension);
-      sb.Append(separator);
-      sb.Append(VirtualFolder.GetAspNetIsapiDllPath(frameworkVersion));
-      sb.Append(separator);
-      sb.Append("1"); // flag to indicate whether script engine is checked
-      sb.Append(separator);
-      sb.Append(verbs);
-
-      // An existing mapping for the same extension is replaced in place, so repeated calls do not
-      // add duplicates.
-      int mapIndex = VirtualFolder.IndexOfMapEntry(pvc, extension);
-      if (mapIndex >= 0)
-      {
-        pvc[mapIndex] = sb.ToString();
-      }
-      else
-      {
-        pvc.Add(sb.ToString());
-      }
-
-      // Nothing is written to IIS until this commit.
-      entry.CommitChanges();
     }
 
     #endregion
@@ -399,6 +404,7 @@ namespace Privifen.Library.Tools
           {
             padRange.Add(child.Name);
           }
+          child.Dispose();
         }
 
         return padRange;

@@ -219,7 +219,7 @@ namespace Privifen.Library.Communications.Rs232
 		//Function that controls movement to Stop transmit flag.  This is probably 
 		//not used for any real reason..because there is a better function: PurgeComm.
 		[DllImport("kernel32.dll")]
-		public static extern bool EscapeCommFunction(IntPtr hFile, long ifunc);
+		public static extern bool EscapeCommFunction(IntPtr hFile, uint ifunc);
 
 		//Don't use.  use PurgeComm
 		[DllImport("kernel32.dll")]

@@ -68,7 +68,7 @@ namespace Privifen.Library.Communications.Rs232
 
         #region Destructors
 		/// <summary>
-		/// Dispose(false) does not close the handle. Only Dispose() or Close() releases it.
+		/// Dispose(false) closes the handle too, so a port that was never disposed is released.
 		/// </summary>
 		~Rs232Port()
 		{
@@ -90,11 +90,8 @@ namespace Privifen.Library.Communications.Rs232
         {
             if (!this.disposed)
             {
-                if (disposing)
-                {
-                    // Dispose managed resources
-                    this.Close();
-                }
+                // The native handle is released on both paths.
+                this.Close();
             }
             this.disposed = true;
         }
@@ -199,6 +196,8 @@ namespace Privifen.Library.Communications.Rs232
 
                 string devControlBlock = string.Format("baud={0} parity={1} data={2}", baudRate, parityName, dataBits);
                 result = NativeRs232.BuildCommDCB(devControlBlock, ref dcbSerialParams);
+                if (result == 0)
+                    throw new Rs232PortException("Unable to build COM state");
                 // The mode string carries no stop setting, so the enum value is written into the
                 // DCB directly after BuildCommDCB.
                 dcbSerialParams.StopBits = (Byte)stopBits;

@@ -60,7 +60,7 @@ namespace Privifen.Library.Communications.Rs232
 		/// Do NOT call Open() on this class. This call is
 		/// forbidden. Use Start() and Stop() instead.
 		/// </summary>
-		private new void Open()
+		public new void Open()
 		{
 			throw new InvalidOperationException("Do not call Open() on Rs232Server. Must call Start()");
 		}
@@ -109,27 +109,24 @@ namespace Privifen.Library.Communications.Rs232
 			if (IsStarted)
 			{
 				// Waits 5 seconds, then interrupts and waits 500 ms more. The thread field is
-				// cleared only on a clean exit, so IsStarted stays true if the thread would not
-				// stop.
+				// cleared once the thread has exited, so IsStarted stays true only if the thread
+				// would not stop.
 				if (!thread.Join(5 * 1000))
 				{
 					thread.Interrupt();
 					if (! thread.Join(500))
 					{
 						LogTrace.WriteLine(thread.Name+" thread failed to exit","Rs232Server.Stop()");
+						return;
 					}
 				}
-				else
+
+				// thread object is now invalid
+				this.thread = null;
+				if (exitEvent != null)
 				{
-					// thread object is now invalid
-					this.thread = null;
-					if (exitEvent != null)
-					{
-						exitEvent.Close();
-						exitEvent = null;
-					}
-					
-					// done, exit from here
+					exitEvent.Close();
+					exitEvent = null;
 				}
 			}
 		}

@@ -21,9 +21,10 @@ namespace Privifen.Library.Communications.Xrtd
 		/// </summary>
 		public void Start()
 		{
-			started = true;
 			lock(sources)
 			{
+				// Set under the lock, so AddSource can't also make a new source listen.
+				started = true;
 				foreach(XrtdSource source in sources)
 				{
 					source.Dispatcher = new RequestDispatcher(DispatchRequest);
@@ -144,7 +145,13 @@ namespace Privifen.Library.Communications.Xrtd
 
 				if(RequestDispatched != null) RequestDispatched(listener, request, response);
 			}
-			catch(System.Exception ex){System.Console.WriteLine(ex.Message);}
+			catch(System.Exception ex)
+			{
+				System.Console.WriteLine(ex.Message);
+				// The caller gets an error status rather than no response or a partial one.
+				response = new XrtdResponse();
+				response.StatusCode = XrtdStatus.CodeInternalServerError;
+			}
 			return response;
 		}
 

@@ -306,7 +306,9 @@ namespace Privifen.Library.Communications.Xrtd
 					if(iByte != 0) 
 					{
 						int iChar;
-						iChar = Encoding.UTF8.GetCharCount(bytes, 0, iByte);
+						// A decoder that throws on bytes that are not UTF-8 makes iChar 0.
+						try { iChar = new UTF8Encoding(false, true).GetCharCount(bytes, 0, iByte); }
+						catch(ArgumentException) { iChar = 0; }
 						if(iChar == 0) 
 						{
 							// Not utf8? Just assign byte by byte then.

@@ -228,7 +228,7 @@ namespace Privifen.Library.Communications.Xrtd
                     return new Adapters.XrtdStandard(this);
 
                 Adapters.IProtocolAdapter adapter = Activator.CreateInstance(type, new object[] { this }) as Adapters.IProtocolAdapter;
-                return adapter;
+                return adapter ?? new Adapters.XrtdStandard(this);
             }
             catch
             {

@@ -69,24 +69,24 @@ namespace Privifen.Library.Tools.Update {
 
 			Trace.WriteLine("UpdateProcesses.Start - start update process");
 
-			Process p = Process.Start(start);
+			using (Process p = Process.Start(start)) {
+				Trace.WriteLine("UpdateProcesses.Start - update process started");
 
-			Trace.WriteLine("UpdateProcesses.Start - update process started");
-
-			// With a service name, the service stops itself after launching the updater; otherwise
-			// this call blocks until the updater exits.
-			if (SelfTerminateService != null && SelfTerminateService.Length > 0) {
-				Trace.WriteLine("UpdateProcesses.Start - self terminate");
-				// Attempt to kill service
-				ServiceController svcCtrl = new ServiceController(SelfTerminateService);
-				// Stop only requests the stop and does not wait for the service to reach the
-				// stopped state.
-				svcCtrl.Stop();
-				svcCtrl.Dispose();
-			} else {
-				Trace.WriteLine("UpdateProcesses.Start - wait for update process to complete");
-				// The other approach to self-termination is just to wait until the updater is finished.
-				p.WaitForExit();
+				// With a service name, the service stops itself after launching the updater; otherwise
+				// this call blocks until the updater exits.
+				if (SelfTerminateService != null && SelfTerminateService.Length > 0) {
+					Trace.WriteLine("UpdateProcesses.Start - self terminate");
+					// Attempt to kill service
+					ServiceController svcCtrl = new ServiceController(SelfTerminateService);
+					// Stop only requests the stop and does not wait for the service to reach the
+					// stopped state.
+					svcCtrl.Stop();
+					svcCtrl.Dispose();
+				} else {
+					Trace.WriteLine("UpdateProcesses.Start - wait for update process to complete");
+					// The other approach to self-termination is just to wait until the updater is finished.
+					p.WaitForExit();
+				}
 			}
 		}
 
@@ -94,8 +94,6 @@ namespace Privifen.Library.Tools.Update {
 		/// Helper method used to write the included Update Processor executable to the temp directory.
 		/// </summary>
 		private string WriteUpdateProcessorExe() {
-			// A file stream for the embedded resource:
-			Stream fin = GetProcessorExeStream();
 			// A file stream for an external file:
 			string tempPath = Path.GetTempPath();
 			string filePath = Path.Combine(tempPath, "Privifen.UpdateProcessor.exe");
@@ -104,6 +102,8 @@ namespace Privifen.Library.Tools.Update {
 			File.Delete(filePath);
 
 			FileStream fout = File.Create(filePath);
+			// A file stream for the embedded resource, opened once the file can be written:
+			Stream fin = GetProcessorExeStream();
 			try {
 				// Iterate through the whole resource and write out to the file
 				byte[] buf = new byte[1024];

@@ -129,7 +129,8 @@ namespace Privifen.Library.Communications.Xrtd.Adapters
 
 			if (IsEnd(by))
 			{
-				ProcessBuffer(); // Call ProcessBuffer
+				// A packet whose line or column is not a number is dropped like an unknown command.
+				try { ProcessBuffer(); } catch (FormatException) {}
 			
 				// Empty our buffer
 				buffer.SetLength(0);
