@@ -142,16 +142,16 @@ namespace Privifen.V7000.INI
             // the culture Save wrote it in. For example, "2.5" and "2,5" are read differently
             // depending on the decimal separator.
             ModulePitch = Convert.ToDouble(Reader.ReadString(_Module, "Pitch"));
-            ModuleRows = Convert.ToInt32(Reader.ReadInteger(_Module, "Rows"));
-            ModuleColumns = Convert.ToInt32(Reader.ReadInteger(_Module, "Cols"));
-            ModuleGeneration = Convert.ToInt32(Reader.ReadInteger(_Module, "Gen"));
-            InterleaveType = Convert.ToInt32(Reader.ReadInteger(_Interleave, "Type"));
-            InterleaveRowCount = Convert.ToInt32(Reader.ReadInteger(_Interleave, "RowCount"));
-            InterleaveColCount = Convert.ToInt32(Reader.ReadInteger(_Interleave, "ColCount"));
-            Matrix_A1 = Convert.ToInt32(Reader.ReadInteger(_Interleave, "Matrix_A1"));
-            Matrix_A2 = Convert.ToInt32(Reader.ReadInteger(_Interleave, "Matrix_A2"));
-            Matrix_B1 = Convert.ToInt32(Reader.ReadInteger(_Interleave, "Matrix_B1"));
-            Matrix_B2 = Convert.ToInt32(Reader.ReadInteger(_Interleave, "Matrix_B2"));
+            ModuleRows = Reader.ReadInteger(_Module, "Rows");
+            ModuleColumns = Reader.ReadInteger(_Module, "Cols");
+            ModuleGeneration = Reader.ReadInteger(_Module, "Gen");
+            InterleaveType = Reader.ReadInteger(_Interleave, "Type");
+            InterleaveRowCount = Reader.ReadInteger(_Interleave, "RowCount");
+            InterleaveColCount = Reader.ReadInteger(_Interleave, "ColCount");
+            Matrix_A1 = Reader.ReadInteger(_Interleave, "Matrix_A1");
+            Matrix_A2 = Reader.ReadInteger(_Interleave, "Matrix_A2");
+            Matrix_B1 = Reader.ReadInteger(_Interleave, "Matrix_B1");
+            Matrix_B2 = Reader.ReadInteger(_Interleave, "Matrix_B2");
         }
 
         /// <summary>

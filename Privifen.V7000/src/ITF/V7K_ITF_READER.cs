@@ -111,7 +111,7 @@ namespace Privifen.V7000.ITF
 				// upper-cased, is kept, so "right" is stored as "R". A null value throws.
 				if (value.Length > 0)
 				{
-					itemJustify = value.ToUpper(CultureInfo.InvariantCulture).Substring(0, 1).ToString();
+					itemJustify = value.ToUpper(CultureInfo.InvariantCulture).Substring(0, 1);
 				}
 				else
 				{
@@ -269,33 +269,24 @@ namespace Privifen.V7000.ITF
 		/// <param name="strFileName">the filepath of the ITF, must point to a .txt file</param>
 		public void Load( string strFileName )
 		{
-			try
-			{
-				Reader.Filename = strFileName;
+			Reader.Filename = strFileName;
 
-				// Fields are read as sections Field1 to FieldN, where N is NumFields.
-				nFields = Reader.ReadInteger( "Template", "NumFields" );
-				strDescription = Reader.ReadString( "Template", "Description" );
+			// Fields are read as sections Field1 to FieldN, where N is NumFields.
+			nFields = Reader.ReadInteger( "Template", "NumFields" );
+			strDescription = Reader.ReadString( "Template", "Description" );
 
-				// Pull all of the Item field names from the ITF.
-				ItfItems = new V7K_ITF_Item[nFields];
-				int offset = 0;
-				for ( int i = 0; i < ItfItems.Length; i++ )
-				{
-					string strField = string.Format( "Field{0}", i + 1 );
-					ItfItems[i] = new V7K_ITF_Item();
-					ItfItems[i].Load( Reader, strField );
-					// Offsets come from summing the lengths of earlier fields, not from the file.
-					// Example: lengths 3, 5, 2 give offsets 0, 3, 8.
-					ItfItems[i].Offset = offset;
-					offset += ItfItems[i].Length;
-				}
-			}
-			catch (Exception ex)
+			// Pull all of the Item field names from the ITF.
+			ItfItems = new V7K_ITF_Item[nFields];
+			int offset = 0;
+			for ( int i = 0; i < ItfItems.Length; i++ )
 			{
-				// A failure here would leave ItfItems partly filled, so it is passed on to the
-				// caller.
-				throw;
+				string strField = string.Format( "Field{0}", i + 1 );
+				ItfItems[i] = new V7K_ITF_Item();
+				ItfItems[i].Load( Reader, strField );
+				// Offsets come from summing the lengths of earlier fields, not from the file.
+				// Example: lengths 3, 5, 2 give offsets 0, 3, 8.
+				ItfItems[i].Offset = offset;
+				offset += ItfItems[i].Length;
 			}
 		}
 
