@@ -270,8 +270,8 @@ namespace Privifen.Library.Tools.Update
 			if(!Directory.Exists(directoryPath))
 				return;
 
-			string[] fileSearchPatterns = Directory.GetFiles(directoryPath);
-			foreach(string currentFilePath in fileSearchPatterns)
+			string[] filePaths = Directory.GetFiles(directoryPath);
+			foreach(string currentFilePath in filePaths)
 				if(File.Exists(currentFilePath))
 					File.SetAttributes(currentFilePath, FileAttributes.Archive);
 		}
