@@ -115,7 +115,7 @@ namespace Privifen.Library.Tools
         /// <param name="reset">Specifies whether to reset the PerformanceTimer.</param>
         public void TraceTime(string callContext, bool reset)
         {
-            double timeMs = StopTime();
+            double seconds = StopTime();
 
             StringBuilder sb = new StringBuilder("Privifen.WsSecurity.PerfTimer");
             if (context != null && context.Length > 0)
@@ -132,7 +132,7 @@ namespace Privifen.Library.Tools
 
             sb.Append(", Total Time: ");
             // Fixed-point format, using the current culture's default number of decimal digits.
-            sb.Append(timeMs.ToString("f"));
+            sb.Append(seconds.ToString("f"));
 
             Trace.WriteLine(sb.ToString());
 

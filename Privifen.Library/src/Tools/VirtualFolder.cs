@@ -395,19 +395,19 @@ namespace Privifen.Library.Tools
       try
       {
         root = new DirectoryEntry(iisRootPath);
-        StringCollection padRange = new StringCollection();
+        StringCollection folderNames = new StringCollection();
 
         foreach (DirectoryEntry child in root.Children)
         {
           // The schema class comparison is case-sensitive.
           if (String.Compare(child.SchemaClassName, schemaClass) == 0)
           {
-            padRange.Add(child.Name);
+            folderNames.Add(child.Name);
           }
           child.Dispose();
         }
 
-        return padRange;
+        return folderNames;
       }
       catch
       {

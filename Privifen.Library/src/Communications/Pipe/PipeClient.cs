@@ -39,7 +39,7 @@ namespace Privifen.Library.Communications.Pipe {
 		/// Connects to the server, sends a request, and returns the response.
 		/// </summary>
 		public static byte[] DoRequest(string host, string pipeName, byte[] bytesToSend, int timeout, int bufferSize) {
-			IntPtr middle = IntPtr.Zero;
+			IntPtr pipeHandle = IntPtr.Zero;
 
 			/// Create an overlapped structure with an event handle that gets set when an operation
 			/// takes place.  The Offset and OffsetHigh fields stay at (0, 0).
@@ -52,7 +52,7 @@ namespace Privifen.Library.Communications.Pipe {
 			try {
 				/// It appears non-blocking mode gets automatically triggered when Overlapped
 				/// mode is enabled.
-				middle = NativePipe.CreateFile(
+				pipeHandle = NativePipe.CreateFile(
 					GetPathFromName(host, pipeName), NativePipe.Rights.Read | NativePipe.Rights.Write,
 					/// Allow no sharing.
 					0,
@@ -67,7 +67,7 @@ namespace Privifen.Library.Communications.Pipe {
 
 				// CreateFile reports failure as InvalidHandleValue, not zero, so the finally block
 				// below still tries to close this value.
-				if (middle == NativePipe.InvalidHandleValue) {
+				if (pipeHandle == NativePipe.InvalidHandleValue) {
 					Trace.WriteLine("NativePipe.CreateFile() failed. Error: " + NativePipe.GetLastError());
 					return null;
 				}
@@ -81,19 +81,19 @@ namespace Privifen.Library.Communications.Pipe {
 				try {
 					// A false return normally means the overlapped write is pending; the event
 					// then marks its completion.
-					success = NativePipe.WriteFile(middle, bytesToSend, (uint)bytesToSend.Length, out bytesWritten, ref ol);
+					success = NativePipe.WriteFile(pipeHandle, bytesToSend, (uint)bytesToSend.Length, out bytesWritten, ref ol);
 					if (!success) {
 						// The wait is bounded by timeout; on expiry the operation is cancelled and
 						// waited for, so the kernel lets go of the buffer and the overlapped
 						// structure before null is returned.
 						if (!completeEvent.WaitOne(timeout, false)) {
-							NativePipe.CancelIo(middle);
-							NativePipe.GetOverlappedResult(middle, ref ol, ref bytesWritten, true);
+							NativePipe.CancelIo(pipeHandle);
+							NativePipe.GetOverlappedResult(pipeHandle, ref ol, ref bytesWritten, true);
 							return null;
 						}
 						// Waiting here is immediate in practice because the event already fired;
 						// this fetches the real byte count.
-						success = NativePipe.GetOverlappedResult(middle, ref ol, ref bytesWritten, true);
+						success = NativePipe.GetOverlappedResult(pipeHandle, ref ol, ref bytesWritten, true);
 						if (!success) {
 							return null;
 						}
@@ -113,14 +113,14 @@ namespace Privifen.Library.Communications.Pipe {
 				try {
 					// Only a single read is made, so the reply is expected to arrive as one
 					// message.
-					success = NativePipe.ReadFile(middle, readBuffer, (uint)readBuffer.Length, out bytesRead, ref ol);
+					success = NativePipe.ReadFile(pipeHandle, readBuffer, (uint)readBuffer.Length, out bytesRead, ref ol);
 					if (!success) {
 						if (!completeEvent.WaitOne(timeout, false)) {
-							NativePipe.CancelIo(middle);
-							NativePipe.GetOverlappedResult(middle, ref ol, ref bytesRead, true);
+							NativePipe.CancelIo(pipeHandle);
+							NativePipe.GetOverlappedResult(pipeHandle, ref ol, ref bytesRead, true);
 							return null;
 						}
-						success = NativePipe.GetOverlappedResult(middle, ref ol, ref bytesRead, true);
+						success = NativePipe.GetOverlappedResult(pipeHandle, ref ol, ref bytesRead, true);
 						if (!success) {
 							return null;
 						}
@@ -139,8 +139,8 @@ namespace Privifen.Library.Communications.Pipe {
 				return retVal;
 			} finally {
 				/// Make sure to close all the resources.
-				if (middle != IntPtr.Zero)
-					NativePipe.CloseHandle(middle);
+				if (pipeHandle != IntPtr.Zero)
+					NativePipe.CloseHandle(pipeHandle);
 				if (completeEvent != null)
 					completeEvent.Close();
 			}

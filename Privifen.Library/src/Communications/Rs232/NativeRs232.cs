@@ -50,7 +50,7 @@ namespace Privifen.Library.Communications.Rs232
 		[StructLayout(LayoutKind.Sequential,Pack=1)]
 			public struct OVERLAPPED
 		{
-			public int interna; 
+			public int Internal; 
 			public int InternalHigh; 
 			public int Offset; 
 			public int OffsetHigh; 

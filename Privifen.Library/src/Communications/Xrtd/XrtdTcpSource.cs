@@ -66,17 +66,17 @@ namespace Privifen.Library.Communications.Xrtd
 			// The table is locked, so the accept thread can't add a session while it is walked.
 			lock (clients.SyncRoot)
 			{
-				System.Collections.IDictionaryEnumerator einum = clients.GetEnumerator();
+				System.Collections.IDictionaryEnumerator enumerator = clients.GetEnumerator();
 				Console.WriteLine();
 				Console.WriteLine("\t-KEY-\t\t\t\t-VALUE-");
 
-				while (einum.MoveNext())
+				while (enumerator.MoveNext())
 				{
-					Console.WriteLine("\t{0}\t\t\t\t{1}", einum.Key, einum.Value);
+					Console.WriteLine("\t{0}\t\t\t\t{1}", enumerator.Key, enumerator.Value);
 					Console.WriteLine();
 
-					if (einum.Value is IDisposable)
-						((IDisposable) einum.Value).Dispose();
+					if (enumerator.Value is IDisposable)
+						((IDisposable) enumerator.Value).Dispose();
 				}
 			}
 

@@ -83,11 +83,11 @@ namespace Privifen.Library.Communications.Xrtd
 			client = new XrtdUdpClient(LocalAddress, uri.Port, 65536, 65536);
 
 
-			IPAddress _MulticastAdr = ResolveAddress(uri.Host);
-			if ( IsMulticastAddr (_MulticastAdr ) )
+			IPAddress hostAddress = ResolveAddress(uri.Host);
+			if ( IsMulticastAddr (hostAddress ) )
 			{
-				multicastAddress = _MulticastAdr;
-				client.JoinMulticastGroup(_MulticastAdr, timeToLive);
+				multicastAddress = hostAddress;
+				client.JoinMulticastGroup(hostAddress, timeToLive);
 			}
 
 			serverThread = new Thread(new ThreadStart(DoListen));
@@ -167,10 +167,10 @@ namespace Privifen.Library.Communications.Xrtd
 								{
 									MemoryStream reply = new MemoryStream();
 									response.WriteTo(reply);
-									byte[] x = reply.ToArray();
+									byte[] replyBytes = reply.ToArray();
 									// The whole reply, its headers as ASCII and then its body, goes
 									// back to the exact endpoint the request came from.
-									client.Send(x, x.Length, endPoint);
+									client.Send(replyBytes, replyBytes.Length, endPoint);
 									response.Dispose();
 									response = null;
 								}

@@ -60,10 +60,10 @@ namespace Privifen.Library.Data.Clients
 				
 				adapter=new OracleDataAdapter(command);
 				
-				DataSet topic=new DataSet();
-				adapter.Fill(topic);
+				DataSet dataSet=new DataSet();
+				adapter.Fill(dataSet);
 
-				return topic;
+				return dataSet;
 			}
 			finally
 			{

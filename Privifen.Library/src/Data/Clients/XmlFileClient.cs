@@ -152,7 +152,7 @@ namespace Privifen.Library.Data.Clients
       {
         // need to replace parameters
 
-        StringBuilder commandWithParamterValues = new StringBuilder(originalCommand);
+        StringBuilder commandWithParameterValues = new StringBuilder(originalCommand);
         string paramName;
 
         // Longer names go first, so @idx is replaced before @id could take its start.
@@ -168,10 +168,10 @@ namespace Privifen.Library.Data.Clients
             paramName = p.ParameterName;
           }
           // A quote inside the value is doubled, as a row filter literal escapes it.
-          commandWithParamterValues.Replace(paramName, "'" + p.ToQueryValue().ToString().Replace("'", "''") + "'");
+          commandWithParameterValues.Replace(paramName, "'" + p.ToQueryValue().ToString().Replace("'", "''") + "'");
         }
 
-        originalCommand = commandWithParamterValues.ToString();
+        originalCommand = commandWithParameterValues.ToString();
       }
 
       // supported SQL format:

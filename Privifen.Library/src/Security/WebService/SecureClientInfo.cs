@@ -277,20 +277,20 @@ namespace Privifen.Library.Security.WebService
 		{
 			try
 			{
-				String deleteSql = "DELETE FROM SecureClientInfo WHERE (ClientId = @ClientId)";
-				String deleteSql2 = "DELETE FROM SecureSessionInfo WHERE (ClientId = @ClientId)";
+				String deleteClientSql = "DELETE FROM SecureClientInfo WHERE (ClientId = @ClientId)";
+				String deleteSessionsSql = "DELETE FROM SecureSessionInfo WHERE (ClientId = @ClientId)";
 
 				// Session rows for the client are deleted before the client row, on one
 				// connection.
 				using(SqlConnection conn = new SqlConnection(this.ConnectionString))
-				using(SqlCommand cmd = new SqlCommand(deleteSql2, conn))
+				using(SqlCommand cmd = new SqlCommand(deleteSessionsSql, conn))
 				{
 					conn.Open();
 
 					cmd.Parameters.Add(new SqlParameter("@ClientId", clientId));
 					cmd.ExecuteNonQuery();
 
-					cmd.CommandText = deleteSql;
+					cmd.CommandText = deleteClientSql;
 					cmd.ExecuteNonQuery();
 				}
 			}
