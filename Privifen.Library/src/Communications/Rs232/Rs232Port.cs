@@ -186,7 +186,7 @@ namespace Privifen.Library.Communications.Rs232
                 int result;
                 // get current state
                 result = NativeRs232.ClearCommError(portHandle, 0, 0);
-                result = NativeRs232.PurgeComm(portHandle, 12);   // clear transmit and receive buffers
+                result = NativeRs232.PurgeComm(portHandle, NativeRs232.PURGE_TXCLEAR | NativeRs232.PURGE_RXCLEAR);
                 result = NativeRs232.GetCommState(portHandle, ref dcbSerialParams);
 
                 // The DataParity value indexes "NOEM", so the enum order must stay None, Odd,
@@ -250,7 +250,7 @@ namespace Privifen.Library.Communications.Rs232
         {
             int errors = 0;
             NativeRs232.ClearCommError(portHandle, errors, 0);
-            int result = NativeRs232.PurgeComm(portHandle, 12);   // clear transmit and receive buffers
+            int result = NativeRs232.PurgeComm(portHandle, NativeRs232.PURGE_TXCLEAR | NativeRs232.PURGE_RXCLEAR);
 
             if (result != 0)
                 return true;

@@ -253,7 +253,7 @@ namespace Privifen.Library.Communications.Rs232
 			}
 
 			// Abort pending reads and flush the receive buffer
-			NativeRs232.PurgeComm(portHandle, 10);
+			NativeRs232.PurgeComm(portHandle, NativeRs232.PURGE_RXABORT | NativeRs232.PURGE_RXCLEAR);
 		}
 	}
 }

@@ -74,7 +74,7 @@ namespace Privifen.Library.Communications.Xrtd
 			cp.Height = 5;
 			cp.Width = 5;
 			cp.Caption = parentSource.Transport;	//window title is the logical channel name
-			cp.Style = 0;						// WS_OVERLAPPED = 0
+			cp.Style = XrtdWmsgSource.WS_OVERLAPPED;
 	
 			CreateHandle(cp);					//This hooks this code into the message pump.
 		}

@@ -185,8 +185,8 @@ namespace Privifen.Library.Communications.Xrtd.Adapters
 
 			XrtdRequest request = new XrtdRequest();
 			request.Method = DataMethod;
-			request.Headers["Label"] = NextLabel().ToString();
-			request.Headers["Command"] = LegacyRtd.ErtdCommands.Data.ToString();
+			request.Headers[RtdHeaders.Label] = NextLabel().ToString();
+			request.Headers[RtdHeaders.Command] = LegacyRtd.ErtdCommands.Data.ToString();
 			switch(commandName)
 			{
 				case(WriteTextCommand):
@@ -195,9 +195,9 @@ namespace Privifen.Library.Communications.Xrtd.Adapters
 					buffer.Position = lineNumberOffset;
 					int row = ReadInt(binaryReader, lineNumberLength);
 					int column = ReadInt(binaryReader, columnNumberLength);
-					request.Headers["DestinationBuffer"] = "0";
-					request.Headers["UpdateMode"] = "1";
-					request.Headers["Offset"] = CalculateOffset(row, column).ToString();
+					request.Headers[RtdHeaders.DestinationBuffer] = "0";
+					request.Headers[RtdHeaders.UpdateMode] = "1";
+					request.Headers[RtdHeaders.Offset] = CalculateOffset(row, column).ToString();
 					request.ContentType = "dak/rtd";
 					// Text length is the total minus the current position minus the terminator, so
 					// a 13-byte packet leaves 13 - 11 - 1 = 1 byte.
@@ -209,9 +209,9 @@ namespace Privifen.Library.Communications.Xrtd.Adapters
 						return;
 					buffer.Position = lineNumberOffset;
 					row = ReadInt(binaryReader, lineNumberLength);
-					request.Headers["DestinationBuffer"] = "0";
-					request.Headers["UpdateMode"] = "1";
-					request.Headers["Offset"] = CalculateOffset(row, 1).ToString();		// Column will always be 1 for CL
+					request.Headers[RtdHeaders.DestinationBuffer] = "0";
+					request.Headers[RtdHeaders.UpdateMode] = "1";
+					request.Headers[RtdHeaders.Offset] = CalculateOffset(row, 1).ToString();		// Column will always be 1 for CL
 					request.ContentType = "dak/rtd";
 					request.Body = new MemoryStream();
 					// A cleared line is one row of spaces written from column 1.
@@ -219,9 +219,9 @@ namespace Privifen.Library.Communications.Xrtd.Adapters
 						request.Body.WriteByte(32); // Space
 					break;
 				case(ClearDisplayCommand):
-					request.Headers["DestinationBuffer"] = "0";
-					request.Headers["UpdateMode"] = "1";
-					request.Headers["Offset"] = "0";
+					request.Headers[RtdHeaders.DestinationBuffer] = "0";
+					request.Headers[RtdHeaders.UpdateMode] = "1";
+					request.Headers[RtdHeaders.Offset] = "0";
 					request.ContentType = "dak/rtd";
 					request.Body = new MemoryStream();
 					// With the defaults this writes 10 * 128 = 1280 spaces from offset 0.
