@@ -276,7 +276,7 @@ namespace Privifen.Library.Data
 		}
 		public override bool Equals(object compare)
 		{
-			if((object)compare==null)
+			if(compare==null)
 				return false;
 			if(string.Compare(this.ToString(),compare.ToString(),false,CultureInfo.InvariantCulture)==0)
 				return true;

@@ -96,7 +96,7 @@ namespace Privifen.Library.Tools
 
             SafeNativeMethods.QueryPerformanceCounter(out stop);
             // For example, 3,000,000 ticks at a frequency of 10,000,000 gives 0.3 seconds.
-            return (double)(stop - start) / (double)freq;
+            return (double)(stop - start) / freq;
         }
 
         /// <summary>

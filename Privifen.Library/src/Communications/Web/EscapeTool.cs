@@ -33,8 +33,7 @@ namespace Privifen.Library.Communications.Web
 		{
 			if(stringToUnescape==null || stringToUnescape.Length<1)
 				return stringToUnescape;
-			EscapeTool t=new EscapeTool();
-			return t.Unescape(stringToUnescape);
+			return new EscapeTool().Unescape(stringToUnescape);
 		}
 	}
 }

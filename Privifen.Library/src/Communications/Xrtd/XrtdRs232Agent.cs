@@ -54,14 +54,10 @@ namespace Privifen.Library.Communications.Xrtd
                     port.Write(StreamTools.GetBytes(memStream));
 
                     // Create fake response to avoid error messages in the log
-                    XrtdResponse response = null;
                     // Nothing is read back from the port, so a successful write always yields an
                     // OK status.
-                    if (response == null)
-                    {
-                        response = new XrtdResponse();
-                        response.SetStatus(XrtdStatus.CodeOk);
-                    }
+                    XrtdResponse response = new XrtdResponse();
+                    response.SetStatus(XrtdStatus.CodeOk);
 
                     return response;
                 }

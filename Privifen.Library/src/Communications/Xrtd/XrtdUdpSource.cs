@@ -207,7 +207,7 @@ namespace Privifen.Library.Communications.Xrtd
 		/// </summary>
 		public override bool Equals(object compare)
 		{
-			if ((object) compare == null)
+			if (compare == null)
 				return false;
 			if (String.Compare(this.ToString(), compare.ToString(), true, System.Globalization.CultureInfo.InvariantCulture) == 0 )
 				return true;

@@ -29,8 +29,7 @@ namespace Privifen.Library.Data.Clients
 
 		private OdbcConnection CreateConnection()
 		{
-			var connection = new OdbcConnection(command.Source.ConnectionString);
-			return connection;
+			return new OdbcConnection(command.Source.ConnectionString);
 		}
 
 		private OdbcCommand CreateCommand()

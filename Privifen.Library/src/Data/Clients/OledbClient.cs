@@ -48,8 +48,7 @@ namespace Privifen.Library.Data.Clients
 
     private OleDbConnection CreateConnection()
     {
-      OleDbConnection c = new OleDbConnection(this.command.Source.ConnectionString);
-      return c;
+      return new OleDbConnection(this.command.Source.ConnectionString);
     }
 
     private OleDbCommand CreateCommand()

@@ -30,9 +30,7 @@ namespace Privifen.Library.Data.Clients
 
 		private OracleConnection CreateConnection()
 		{
-			OracleConnection connection=new OracleConnection(command.Source.ConnectionString);
-			
-			return connection;
+			return new OracleConnection(command.Source.ConnectionString);
 		}
 
 		private OracleCommand CreateCommand()

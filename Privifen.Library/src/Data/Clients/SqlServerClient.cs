@@ -29,8 +29,7 @@ namespace Privifen.Library.Data.Clients
 
 		private SqlConnection CreateConnection()
 		{
-			var connection = new SqlConnection(command.Source.ConnectionString);
-			return connection;
+			return new SqlConnection(command.Source.ConnectionString);
 		}
 
 		private SqlCommand CreateCommand()

@@ -110,7 +110,7 @@ namespace Privifen.Library.Data.Clients
           {
             // Every occurrence of {name} is replaced by a quoted literal, e.g. //item[@id={id}]
             // with id 7 becomes //item[@id="7"].
-            string replaceTag = "{" + p.ParameterName.ToString() + "}";
+            string replaceTag = "{" + p.ParameterName + "}";
             xPathBuilder.Replace(replaceTag, ToXPathLiteral(p.ParameterValue.ToString()));
           }
 

@@ -86,9 +86,8 @@ namespace Privifen.Library.Communications.Xrtd.Adapters
 		/// </summary>
 		private bool FinishProcessing()
 		{
-			foreach(XrtdMessage _message in requests)
+			foreach(XrtdRequest message in requests)
 			{
-				XrtdRequest message = (XrtdRequest)_message;
 				message.ID = Source.ID;
 			}
 
